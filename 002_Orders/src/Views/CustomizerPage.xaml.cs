@@ -1,0 +1,15 @@
+namespace Orders.Views
+{
+    public partial class CustomizerPage : ContentPageBase
+    {
+        public CustomizerPage() => InitializeComponent();
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // Runs on every appearance, so returning here brings the selected size back into view.
+            sizes.ForceFocusSelectedItem();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Orders.Views
+{
+    [XamlFilePath("Views/Store/Templates/DailySpecialTemplate.xaml")]
+    public partial class DailySpecialTemplate : ContentView
+    {
+        /// <summary>
+        /// Visual logic lives entirely in the XAML bindings; no code-behind state.
+        /// </summary>
+        public DailySpecialTemplate()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Orders.Helpers;
+using Orders.Repositories;
+using Orders.ViewModels;
+using UXDivers.Grial;
+using Xamanimation;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Orders.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WelcomeLoggedPage : ContentPageBase
+    {
+    }
+}
