@@ -14,6 +14,7 @@ namespace Shared
         PublicPool = 36,
         ParkCampground = 37,
         CollegeCampus = 38,
-        GolfCourse = 39
+        GolfCourse = 39,
+        InternationalOffice = 40
     }
 }

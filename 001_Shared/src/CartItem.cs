@@ -301,7 +301,7 @@ namespace Shared
             if (Options != null && Options.Count > 0)
             {
                 // Only priced add-ons compete for free slots, most expensive per unit first.
-                var ordered = Options.Where(x => x.AddOnPrice > 0).OrderByDescending(x => x.TotalAddOnPrice / x.DiscountableQuantity).ToList();
+                var ordered = Options.Where(x => x.AddOnPrice > 0).OrderByDescending(x => x.TotalAddOnPrice / (decimal)x.DiscountableQuantity).ToList();
 
                 return Math.Round(GetOptionOrderedAndSplited(ordered).Take(countFreeAddons * 2).Sum(x => (x.Value - x.Deduction)), 2, MidpointRounding.AwayFromZero);
             }

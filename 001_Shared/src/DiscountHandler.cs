@@ -11,7 +11,7 @@ namespace Shared
 		/// discountable items, use limit, promo campaign limit, then the section rules. Only an
 		/// Apply result carries the ActiveDiscount.
 		/// </summary>
-		public static DiscountResult TryAddDiscount(DiscountData discount, CartData cart, List<CartItem> specificItems = null, string promoCode = "", CardData buddyCard = null)
+		public static DiscountResult TryAddDiscount(DiscountData discount, CartData cart, List<CartItem> specificItems = null, string promoCode = "", CardData savedBuddyCard = null)
 		{
 			//Check if this deal is configured to be applied only in certain schedule
 			if (!discount.ScheduleIsValid())
@@ -60,7 +60,7 @@ namespace Shared
 			// Promo code and card are kept on the active discount so re-evaluation can pass them
 			// back into this method.
 			activeDiscount.PromoCode = promoCode;
-			activeDiscount.BuddyCard = buddyCard;
+			activeDiscount.BuddyCard = savedBuddyCard;
 			//Indicate if deal was automatic.
 			activeDiscount.AppliedAutomatically = discount.IsAutomatic;
 

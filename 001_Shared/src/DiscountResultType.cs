@@ -12,6 +12,7 @@ namespace Shared
         Wizard = 3,
         Inapplicable = 4,
         MissBuddyCard = 5,
-        PromoCodeExceeded = 6
+        PromoCodeExceeded = 6,
+        OnlyValidAtMultipleLocations = 7
     }
 }

@@ -85,7 +85,7 @@ namespace Orders
                 // with quantity 0.
                 if (option.LeftQuantity == 0)
                 {
-                    savedOption.SplitOption = SplitOption.RightSide;
+                    savedOption.SplitOption = SplitOption.Right;
                     // The stored side amount is halved back. For example, RightQuantity 2 gives
                     // Quantity 1.
                     savedOption.Quantity = option.RightQuantity / 2;
@@ -93,7 +93,7 @@ namespace Orders
                 }
                 else if (option.RightQuantity == 0)
                 {
-                    savedOption.SplitOption = SplitOption.LeftSide;
+                    savedOption.SplitOption = SplitOption.Left;
                     savedOption.Quantity = option.LeftQuantity / 2;
                     savedOption.LightOption = LightOptionHelper.GetLightOption(option.LeftQuantity);
                 }
@@ -107,7 +107,7 @@ namespace Orders
                 }
                 else
                 {
-                    savedOption.SplitOption = SplitOption.None;
+                    savedOption.SplitOption = SplitOption.Whole;
                     savedOption.Quantity = option.Quantity;
                     savedOption.LightOption = LightOptionHelper.GetLightOption(option.Quantity);
                 }
@@ -173,8 +173,8 @@ namespace Orders
                     ChildId = o.Id,
                     ParentChildId = o.ParentId,
                     StructureId = o.StructureId,
-                    SplitOption = o.LeftQuantity > 0 && o.RightQuantity == 0 ? SplitOption.LeftSide :
-                                  o.RightQuantity > 0 && o.LeftQuantity == 0 ? SplitOption.RightSide : SplitOption.None,
+                    SplitOption = o.LeftQuantity > 0 && o.RightQuantity == 0 ? SplitOption.Left :
+                                  o.RightQuantity > 0 && o.LeftQuantity == 0 ? SplitOption.Right : SplitOption.Whole,
                     LeftQuantity = o.LeftQuantity,
                     RightQuantity = o.RightQuantity,
                     IsAdvanceHalfAndHalfEnabled = o.LeftQuantity > 0 && o.RightQuantity > 0 && o.LeftQuantity != o.RightQuantity,

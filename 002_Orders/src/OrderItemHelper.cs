@@ -47,11 +47,11 @@ namespace Orders
 
             // An explicit upsell source is kept. Only None is upgraded when any option was an
             // upsell.
-            if (item.UpsellSource == UpsellSource.None)
+            if (item.UpsellSource == UpsellSource.Manual)
             {
                 if (itemOptionData.Any(x => x.Upsell))
                 {
-                    item.UpsellSource = UpsellSource.Option;
+                    item.UpsellSource = UpsellSource.HasUpSellOption;
                 }
             }
 
@@ -75,7 +75,7 @@ namespace Orders
             }
             else if (option.IsSplited)
             {
-                if (option.SplitOption == SplitOption.LeftSide)
+                if (option.SplitOption == SplitOption.Left)
                 {
                     leftQuantity = option.Quantity * 2;
                     rightQuantity = 0;

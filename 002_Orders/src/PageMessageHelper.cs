@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Orders
+namespace Orders.Services.Settings
 {
     public static class PageMessageHelper
     {
@@ -13,7 +13,7 @@ namespace Orders
         /// </summary>
         public static List<MessageData> GetPageMessages(PageMessage pageMessage, List<PageMessageData> listMessages, string locationGuid)
         {
-            if (listMessages == null || pageMessage == PageMessage.Unspecified)
+            if (listMessages == null || pageMessage == PageMessage.None)
             {
                 return new List<MessageData>();
             }

@@ -95,7 +95,7 @@ namespace Orders.Services
         {
             // Stored as its int value, so renumbering OrderType would change how saved values are
             // read back.
-            get => (Shared.OrderType)Get("orderTypeId", (int)Shared.OrderType.Default);
+            get => (Shared.OrderType)Get("orderTypeId", (int)Shared.OrderType.Unspecified);
             set => Set("orderTypeId", (int)value);
         }
 

@@ -36,14 +36,14 @@ namespace Orders.ViewModels
             // InternationalOffice and None addresses need no contact details.
             var requireContactInformation =
                 _selectedOrderType == Shared.OrderType.Delivery
-                && deliveryAddress.AddressType != AddressType.Office
+                && deliveryAddress.AddressType != AddressType.Business
                 && deliveryAddress.AddressType != AddressType.InternationalOffice
-                && deliveryAddress.AddressType != AddressType.None;
+                && deliveryAddress.AddressType != AddressType.Undefined;
             // && binds tighter than ||, so this means delivery with no-contact allowed, or pickup
             // with curbside allowed.
             var allowNoContact =
             _selectedOrderType == Shared.OrderType.Delivery && selectedStore.AllowNoContactDelivery
-            || _selectedOrderType == Shared.OrderType.PickUp && selectedStore.AllowCurbside;
+            || _selectedOrderType == Shared.OrderType.Pickup && selectedStore.AllowCurbside;
             RequireContactInformation = requireContactInformation;
             OrderType = orderType;
             AllowNoContact = allowNoContact;

@@ -26,24 +26,24 @@ namespace Orders.ViewModels
             // This list and AddressTypes must keep the same order and length. The picker index
             // into AddressTypes is used directly to index this list.
             _internalAddressTypes = new List<AddressTypeOption>{
-                new AddressTypeOption(AddressType.HouseApt, "Suite/Apt #", "Business Name *", false, true),
-                new AddressTypeOption(AddressType.CondoApt, "", "", false, false),
-                new AddressTypeOption(AddressType.ApartmentCondo, "Unit/Apt # *", "", true, false),
-                new AddressTypeOption(AddressType.HotelMotel, "Room #", "Hotel Name *", true, true),
-                new AddressTypeOption(AddressType.School, "Unit/Apt #", "Location Name *", false, true),
+                new AddressTypeOption(AddressType.Business, "Suite/Apt #", "Business Name *", false, true),
+                new AddressTypeOption(AddressType.House, "", "", false, false),
+                new AddressTypeOption(AddressType.ApartmentOrCondo, "Unit/Apt # *", "", true, false),
+                new AddressTypeOption(AddressType.HotelOrMotel, "Room #", "Hotel Name *", true, true),
+                new AddressTypeOption(AddressType.Other, "Unit/Apt #", "Location Name *", false, true),
                 new AddressTypeOption(AddressType.PublicPool, "Unit/Apt #", "Location Name *", false, true),
-                new AddressTypeOption(AddressType.Park, "Unit/Apt #", "Location Name *", false, true),
-                new AddressTypeOption(AddressType.College, "Unit/Apt #", "Location Name *", false, true),
-                new AddressTypeOption(AddressType.Golf, "Unit/Apt #", "Location Name *", false, true),
+                new AddressTypeOption(AddressType.ParkCampground, "Unit/Apt #", "Location Name *", false, true),
+                new AddressTypeOption(AddressType.CollegeCampus, "Unit/Apt #", "Location Name *", false, true),
+                new AddressTypeOption(AddressType.GolfCourse, "Unit/Apt #", "Location Name *", false, true),
             };
 
             AddressTypes = new List<string>
             {
-                AddressType.HouseApt.ToString(),
-                AddressType.CondoApt.ToString(),
+                AddressType.Business.ToString(),
+                AddressType.House.ToString(),
                 "Apartment/Condo",
                 "Hotel/Motel",
-                AddressType.School.ToString(),
+                AddressType.Other.ToString(),
                 "Public Pool",
                 "Park Campground",
                 "College Campus",

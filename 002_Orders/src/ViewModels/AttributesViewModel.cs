@@ -40,9 +40,9 @@ namespace Orders.ViewModels
             {
                 LightOptions = new List<LightOption> { LightOption.Normal, LightOption.Light };
 
-                if (option.LightOption == LightOption.Extra)
+                if (option.LightOption == LightOption.ExtraLight)
                 {
-                    LightOptions.Add(LightOption.Extra);
+                    LightOptions.Add(LightOption.ExtraLight);
                 }
 
                 // Only quantity options carry a previous portion level. For other options the

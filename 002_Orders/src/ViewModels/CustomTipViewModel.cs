@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Orders.Utils;
 using Shared;
 using Rg.Plugins.Popup.Services;
 using UXDivers.Grial;

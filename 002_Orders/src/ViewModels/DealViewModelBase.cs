@@ -26,7 +26,7 @@ namespace Orders.ViewModels
             // Ok, InvalidPin and OnlyValidAtMultipleLocations keep the cart as it is; any other
             // failure rebuilds the cart by rank and retries once, and the retried result is what
             // gets returned.
-            if (result.Result != DiscountResultType.Ok && result.Result != DiscountResultType.InvalidPin && result.Result != DiscountResultType.OnlyValidAtMultipleLocations)
+            if (result.Result != DiscountResultType.Apply && result.Result != DiscountResultType.MissBuddyCard && result.Result != DiscountResultType.OnlyValidAtMultipleLocations)
             {
                 // verify discounts rank
                 List<ActiveDiscount> higherPriority = cart.ActiveDiscounts.Where(x => x.Discount.Rank >= discount.Rank).ToList();
@@ -184,7 +184,7 @@ namespace Orders.ViewModels
             {
                 // try to apply discount
                 DiscountResult result = DiscountHandler.TryAddDiscount(discount, cart, promoCode: promoCode, savedBuddyCard: savedBuddyCard);
-                if (result.Result == DiscountResultType.Ok)
+                if (result.Result == DiscountResultType.Apply)
                 {
                     // validate if discout should be applied by asking for buddyCard and pin
                     if (discount.IsPinRequired && result.ActiveDiscount.BuddyCard == null)
@@ -194,7 +194,7 @@ namespace Orders.ViewModels
                         {
                             // Cancelling the card prompt stops the loop; passes already added in
                             // earlier iterations stay in the cart.
-                            return new DiscountResult(DiscountResultType.InvalidPin, "No Buddy Card was selected");
+                            return new DiscountResult(DiscountResultType.MissBuddyCard, "No Buddy Card was selected");
                         }
 
                         result.ActiveDiscount.BuddyCard = resultCard.Card;
@@ -207,12 +207,12 @@ namespace Orders.ViewModels
                     if (!cart.AddActiveDiscount(result.ActiveDiscount))
                     {
                         // Passes added before the one over the limit remain in the cart.
-                        return new DiscountResult(DiscountResultType.MaxDiscountAmount, "Attempt to add an item greater than discount price");
+                        return new DiscountResult(DiscountResultType.Inapplicable, "Attempt to add an item greater than discount price");
                     }
 
                     if (firstTime)
                     {
-                        discountResult = new DiscountResult(DiscountResultType.Ok, "The deal was applied successfully");
+                        discountResult = new DiscountResult(DiscountResultType.Apply, "The deal was applied successfully");
                     }
                 }
                 else

@@ -321,7 +321,7 @@ namespace Orders.ViewModels
                 var items = Steps.SelectMany(x => x.SelectedItems).ToList();
                 var result = DiscountHandler.TryAddDiscount(_deal, cart, items);
 
-                if (result.Result == DiscountResultType.Success)
+                if (result.Result == DiscountResultType.Apply)
                 {
                     // Deals that need a PIN require a buddy card. Cancelling the card prompt stops
                     // the flow before the discount is activated.
@@ -344,7 +344,7 @@ namespace Orders.ViewModels
                     cart.ActivateDiscount(result.ActiveDiscount);
                 }
 
-                if (result.Result != DiscountResultType.Success)
+                if (result.Result != DiscountResultType.Apply)
                 {
                     await DialogServices.DisplayAlertAsync(
                         string.Empty,

@@ -216,12 +216,12 @@ namespace Orders.ViewModels
             var result = await ApplyDeal(discount, "");
             // NeedsData opens the wizard only for packages. For any other deal, NeedsData falls
             // through to the alert.
-            if (result.Result == DiscountResultType.NeedsData && discount.IsPackage)
+            if (result.Result == DiscountResultType.Wizard && discount.IsPackage)
             {
                 NavigationParameters p = new NavigationParameters { { "Deal", discount }, { "FromCart", _navigatedFromCart } };
                 await NavigationService.NavigateAsync("DealWizardViewModel", p, useModalNavigation: false);
             }
-            else if (result.Result == DiscountResultType.Applied)
+            else if (result.Result == DiscountResultType.Apply)
             {
                 NavigationParameters p = new NavigationParameters { { "RefreshCart", true } };
                 // Opened from the cart, this goes back with RefreshCart. Otherwise "../" replaces

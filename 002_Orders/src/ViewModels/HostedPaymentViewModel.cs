@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Orders.Api.Services;
 using Prism.Navigation;
 using Shared;
 using Xamarin.Forms;

@@ -114,7 +114,7 @@ namespace Orders.ViewModels
                 };
 
                 // An unset order type defaults to pickup; a type chosen before login is kept.
-                if (StorageServices.OrderType == OrderType.None)
+                if (StorageServices.OrderType == OrderType.Unspecified)
                 {
                     StorageServices.OrderType = OrderType.Pickup;
                 }

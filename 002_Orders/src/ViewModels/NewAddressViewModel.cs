@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Orders.Api.Data;
-using Orders.Data;
 using Prism.Common;
 using Prism.Events;
 using Prism.Navigation;

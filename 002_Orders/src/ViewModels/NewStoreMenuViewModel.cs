@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Orders.Api.Constants;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Shared;
@@ -788,7 +787,7 @@ namespace Orders.ViewModels
                     // deal wizard is shown as an alert with its message.
                     var result = await ApplyDeal(discount, "");
 
-                    if (result.Result == DiscountResultType.DealWizard)
+                    if (result.Result == DiscountResultType.Wizard)
                     {
                         var parameters = new NavigationParameters();
                         parameters.Add("Deal", discount);

@@ -37,7 +37,7 @@ namespace Orders.ViewModels
       AddPromoCodeCommand = new XCommand(OnAddPromoCode);
       ClearCartCommand = new XCommand(OnClearCart);
       RemoveDealCommand = new XCommand(OnRemoveDeal);
-			SelectUpSellItemCommand = new XCommand(prm=>OnSelectUpSellItem(prm, UpsellSource.Cart));
+			SelectUpSellItemCommand = new XCommand(prm=>OnSelectUpSellItem(prm, UpsellSource.CartUpSell));
       DealsCommand = new XCommand(OnDeals);
 			RedeemRewardCommand = new XCommand(OnRedeemReward);
     }
@@ -585,12 +585,12 @@ namespace Orders.ViewModels
 
 						// A package deal that needs more items opens the deal wizard so the user
 						// can complete it.
-						if (discountResult.Result== DiscountResultType.NeedMoreItems && discount.IsPackage)
+						if (discountResult.Result== DiscountResultType.Wizard && discount.IsPackage)
 						{
 							NavigationParameters parameters = new NavigationParameters { { "Deal", discount }, { "FromCart", true } };
 							await NavigationService.NavigateAsync("DealWizardViewModel", parameters, useModalNavigation: false);
 						}
-						else if(discountResult.Result == DiscountResultType.ExceedMaxDiscountAmount)
+						else if(discountResult.Result == DiscountResultType.Inapplicable)
 						{
 							UpdateCartStatus();
 						}

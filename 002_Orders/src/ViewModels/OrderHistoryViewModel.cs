@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Orders.Api.Data;
-using Orders.Resources.Localization;
 using Orders.Services.Events;
 using Orders.Views;
 using Prism.Events;

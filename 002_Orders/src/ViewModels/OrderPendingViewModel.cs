@@ -109,7 +109,7 @@ namespace Orders.ViewModels
 
             // Contactless arrival applies only to Ahead orders. A Contactless flag on other order
             // types is ignored.
-            IsContactless = OrderStatus.OrderTypeId == (int)OrderType.Ahead && OrderStatus.Contactless;
+            IsContactless = OrderStatus.OrderTypeId == (int)OrderType.Pickup && OrderStatus.Contactless;
             IsDelivery = OrderStatus.OrderTypeId == (int)OrderType.Delivery;
 
             // This stays at default (0, 0) when geocoding returns no match for a delivery address.
@@ -137,7 +137,7 @@ namespace Orders.ViewModels
                 Label = OrderStatus.Address,
                 Name = OrderStatus.Address,
                 Address = OrderStatus.Address,
-                PinType = OrderStatus.OrderTypeId == (int)OrderType.Delivery ? PinType.DestinyCar : OrderStatus.OrderTypeId == (int)OrderType.Ahead ? PinType.InverseStore : PinType.StoreOrTablet,
+                PinType = OrderStatus.OrderTypeId == (int)OrderType.Delivery ? PinType.DeliveryCar : OrderStatus.OrderTypeId == (int)OrderType.Pickup ? PinType.InverseStore : PinType.InverseStore,
                 Position = position,
             };
             // The whole collection is replaced on each refresh, so the map gets one Pins change

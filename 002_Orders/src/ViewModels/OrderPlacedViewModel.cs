@@ -144,7 +144,7 @@ namespace Orders.ViewModels
                 case OrderType.Delivery:
                     status.EstimatedDescription = "ESTIMATED DELIVERY";
                     break;
-                case OrderType.Ahead:
+                case OrderType.Pickup:
                     status.EstimatedDescription = "ESTIMATED PICKUP";
                     break;
                 case OrderType.DineIn:
@@ -247,7 +247,7 @@ namespace Orders.ViewModels
                 Rating = RateValue,
                 UserGuid = StorageServices.UserGuid,
                 Message = Feedback ?? string.Empty,
-                ApplicationType = (int)ApplicationType.Orders,
+                ApplicationType = (int)ApplicationType.MobileOrder,
                 Resolution = $"{XamarinEssentials.DeviceDisplay.MainDisplayInfo.Width}x{XamarinEssentials.DeviceDisplay.MainDisplayInfo.Height}"
             };
 

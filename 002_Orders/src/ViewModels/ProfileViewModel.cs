@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Orders.Api.Data;
-using Orders.Data;
 using Prism.Events;
 using Prism.Navigation;
 using Shared;

@@ -13,7 +13,7 @@ namespace Orders.ViewModels
         private string _promoCode;
 
         public PromoCodeViewModel(TaskCompletionSource<PromoCodeResult> tsc)
-            : base()
+            : base(null)
         {
             _tsc = tsc;
             SubmitCommand = new XCommand(OnSubmit);
@@ -54,7 +54,7 @@ namespace Orders.ViewModels
                         discount.ApplyContinuously = true;
 
                         var applyResult = await ApplyDeal(discount, trimmedCode);
-                        if (applyResult.Result == DiscountResultType.Applied)
+                        if (applyResult.Result == DiscountResultType.Apply)
                         {
                             PopupNavigation.Instance.PopAsync().Forget();
 

@@ -45,7 +45,7 @@ namespace Orders.ViewModels
                 OrderGuid = _orderGuid,
                 Rating = Value,
                 UserGuid = StorageServices.UserGuid,
-                ApplicationType = (int)ApplicationType.Orders,
+                ApplicationType = (int)ApplicationType.MobileOrder,
                 Resolution = $"{XamarinEssentials.DeviceDisplay.MainDisplayInfo.Width}x{XamarinEssentials.DeviceDisplay.MainDisplayInfo.Height}"
             };
 

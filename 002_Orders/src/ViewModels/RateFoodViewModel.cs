@@ -52,7 +52,7 @@ namespace Orders.ViewModels
                 Rating = Value,
                 Message = Message ?? string.Empty,
                 UserGuid = StorageServices.UserGuid,
-                ApplicationType = (int)ApplicationType.Orders,
+                ApplicationType = (int)ApplicationType.MobileOrder,
                 Resolution = $"{XamarinEssentials.DeviceDisplay.MainDisplayInfo.Width}x{XamarinEssentials.DeviceDisplay.MainDisplayInfo.Height}"
             };
 

@@ -20,7 +20,7 @@ namespace Orders.ViewModels
         {
             _tsc = tsc;
             // Only Pasapalo orders start with an address required.
-            UseAddress = orderType == OrderType.Pasapalo;
+            UseAddress = orderType == OrderType.Delivery;
             RequestLocationCommand = new XCommand(OnRequestLocation);
             TypeAddressCommand = new XCommand(OnTypeAddress);
             SelectOptionCommand = new XCommand(OnSelectOption);

@@ -49,7 +49,7 @@ namespace Orders.ViewModels
         private async Task OnAddCard()
         {
             var addCardDialog = new AddBuddyCardDialog();
-            var addCardResult = await addCardDialog.Validate(keepOpen: true);
+            var addCardResult = await addCardDialog.Validate(saveCard: true);
             if (addCardResult.Success)
             {
                 var cardsInCart = StorageServices.Cart.GetBuddyCardsInCart();

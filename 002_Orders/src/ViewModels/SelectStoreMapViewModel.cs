@@ -256,8 +256,8 @@ namespace Orders.ViewModels
 
             IsShowingStores = SelectedOrderType != OrderType.Delivery;
 
-            LoadPageMessages(SelectedOrderType == OrderType.Delivery ? PageMessage.DeliveryStoreMap :
-                SelectedOrderType == OrderType.Pickup ? PageMessage.PickupStoreMap : PageMessage.DineInStoreMap);
+            LoadPageMessages(SelectedOrderType == OrderType.Delivery ? PageMessage.Delivery :
+                SelectedOrderType == OrderType.Pickup ? PageMessage.Pickup : PageMessage.DineIn);
 
             // The presence of the parameter decides this branch, not its value; the value is kept
             // in _useUserLocation.

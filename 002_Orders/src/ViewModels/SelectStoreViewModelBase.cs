@@ -152,7 +152,7 @@ namespace Orders.ViewModels
                     }
 
                     // None means the dialog was dismissed, which aborts store selection.
-                    if (selectedMoment == OrderMomentType.None)
+                    if (selectedMoment == OrderMomentType.Unspecified)
                     {
                         return false;
                     }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Orders.Api.Data;
-using Orders.Resources.Localization;
 using Orders.Views;
 using Prism.Navigation;
 using Shared;

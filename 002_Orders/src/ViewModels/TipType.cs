@@ -7,6 +7,7 @@ namespace Orders.ViewModels
     {
         None,
         Dollar,
-        Percentage
+        Percentage,
+        Ahead
     }
 }

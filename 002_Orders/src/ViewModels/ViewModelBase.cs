@@ -373,7 +373,7 @@ namespace Orders.ViewModels
         /// alert, or false after logout. Any null title, message or button text falls back to the
         /// defaults.
         /// </summary>
-        protected async Task<bool> ExecuteBlocking(Func<Task> func, string title = null, string message = null, string okButton = null, bool isRetry = false)
+        protected async Task<bool> ExecuteBlocking(Func<Task> func, string title = null, string message = null, string okButton = null, bool isRetry = false, bool showGeneralError = true)
         {
             var task = func.Invoke();
             // Work that has already finished never shows the loader. Its fault, if any, is
@@ -382,7 +382,8 @@ namespace Orders.ViewModels
             {
                 if (task.IsFaulted)
                 {
-                    ShowErrorMessage(title, message, okButton);
+                    if (showGeneralError)
+                        ShowErrorMessage(title, message, okButton);
                     CrashesHelper.TrackError(task.Exception);
                     return false;
                 }
@@ -404,7 +405,7 @@ namespace Orders.ViewModels
                     // One retry after a successful silent sign-in. func is invoked again, so it
                     // must be safe to repeat.
                     if (!isRetry && await TryAutoLogin())
-                        return await ExecuteBlocking(func, title, message, okButton, true);
+                        return await ExecuteBlocking(func, title, message, okButton, true, showGeneralError);
 
                     if (await LogoutHelper.Logout(SessionServices, NavigationService, StorageServices, EventAggregator))
                     {
@@ -412,13 +413,15 @@ namespace Orders.ViewModels
                     }
                 }
 
-                ShowErrorMessage(title, message, okButton);
+                if (showGeneralError)
+                    ShowErrorMessage(title, message, okButton);
                 CrashesHelper.TrackError(ex);
                 return false;
             }
             catch (Exception ex)
             {
-                ShowErrorMessage(title, message, okButton);
+                if (showGeneralError)
+                    ShowErrorMessage(title, message, okButton);
                 CrashesHelper.TrackError(ex);
                 return false;
             }
@@ -516,14 +519,15 @@ namespace Orders.ViewModels
         /// Same unauthorized and error handling as ExecuteBlocking, but it never shows or hides the
         /// loader.
         /// </summary>
-        protected async Task<bool> ExecuteBackground(Func<Task> func, string title = null, string message = null, string okButton = null, bool isRetry = false)
+        protected async Task<bool> ExecuteBackground(Func<Task> func, string title = null, string message = null, string okButton = null, bool isRetry = false, bool showGeneralError = true)
         {
             var task = func.Invoke();
             if (task.IsCompleted)
             {
                 if (task.IsFaulted)
                 {
-                    ShowErrorMessage();
+                    if (showGeneralError)
+                        ShowErrorMessage();
                     CrashesHelper.TrackError(task.Exception);
                     return false;
                 }
@@ -541,7 +545,7 @@ namespace Orders.ViewModels
                 if (ex.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     if (!isRetry && await TryAutoLogin())
-                        return await ExecuteBackground(func, title, message, okButton, true);
+                        return await ExecuteBackground(func, title, message, okButton, true, showGeneralError);
 
                     if (await LogoutHelper.Logout(SessionServices, NavigationService, StorageServices, EventAggregator))
                     {
@@ -549,13 +553,15 @@ namespace Orders.ViewModels
                     }
                 }
 
-                ShowErrorMessage(title, message, okButton);
+                if (showGeneralError)
+                    ShowErrorMessage(title, message, okButton);
                 CrashesHelper.TrackError(ex);
                 return false;
             }
             catch (Exception ex)
             {
-                ShowErrorMessage(title, message, okButton);
+                if (showGeneralError)
+                    ShowErrorMessage(title, message, okButton);
                 CrashesHelper.TrackError(ex);
                 return false;
             }

@@ -32,7 +32,7 @@ namespace Orders.Views
             base.OnDisappearing();
             // Closing without saving completes the task as cancelled; if the view model already
             // set a result, TrySetResult keeps that one.
-            _tsc.TrySetResult(new AttributesConfigureResult(false, false, LightOption.No, null));
+            _tsc.TrySetResult(new AttributesConfigureResult(false, false, LightOption.Normal, null));
         }
 
         private void OnClose(object sender, System.EventArgs e)

@@ -1,4 +1,3 @@
-using Orders.Views.UpdateBanner;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,8 +5,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Rg.Plugins.Popup.Services;
 using Shared;
-using Shared.Cart;
-using Shared.Stores;
 using UXDivers.Grial;
 using Xamanimation;
 

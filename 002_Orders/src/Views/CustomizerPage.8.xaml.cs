@@ -1,4 +1,3 @@
-using Orders.ViewModels.Store;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Orders.Views
 {
-    [XamlFilePath("Views/Store/Templates/DailySpecialTemplate.xaml")]
     public partial class DailySpecialTemplate : ContentView
     {
         /// <summary>

@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Orders.Views
 {
-    [XamlFilePath("Views/Shopping/Tablets/OrderDetailPage.Tablet.xaml")]
     public partial class OrderDetailPageTablet : ContentPageBase
     {
         public OrderDetailPageTablet()

@@ -1,6 +1,3 @@
-using Orders.ViewModels.Shopping;
-using Orders.ViewModels.Shopping.Items;
-using Orders.Views.Members;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 
 namespace Orders.Views {
-    [XamlFilePath("Views/Store/Popups/OrderNowOrLaterDialog.xaml")]
     public partial class OrderNowOrLaterDialog : PopupPage {
         /// <summary>
         /// One per page instance. It completes only once, so each dialog serves a single

@@ -1,19 +1,9 @@
-using Orders.Services.Authentication;
-using Orders.Services.HttpService;
-using Orders.Services.Toast;
 using Orders.ViewModels;
-using Orders.Views.Shopping;
 using Prism.Navigation;
 using Refit;
-using Shared.Models.Apps.Food;
-using Shared.Models.Gamification.Challenge;
-using Shared.Models.Shopping.Coupon;
-using Shared.Models.User;
-using Shared.Services.HttpClient;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Shared.Models.Common.EllipsisMenuModel;
 
 namespace Orders.Views
 {

@@ -1,4 +1,3 @@
-using Orders.Shared;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

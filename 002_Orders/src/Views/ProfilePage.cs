@@ -2,14 +2,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Orders.Styles;
-using Orders.Constants;
-using Orders.Resources;
-using Orders.ViewModels.Account;
-using Orders.ViewModels.Base;
-using Grial.Effects.NavigationBar;
-using Orders.Models.Users;
-using Orders.ViewModels.Base;
 
 namespace Orders.Views
 {

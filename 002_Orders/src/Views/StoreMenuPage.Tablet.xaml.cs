@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Prism.Events;
-using Shared.Models;
 using Xamarin.Forms;
 
 namespace Orders.Views

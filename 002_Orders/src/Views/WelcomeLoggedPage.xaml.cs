@@ -1,5 +1,4 @@
 using Orders.Helpers;
-using Orders.Repositories;
 using Orders.ViewModels;
 using UXDivers.Grial;
 using Xamanimation;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Orders.ViewModels.App;
 
 
 namespace Orders.Views
