@@ -3,6 +3,7 @@ using Orders.ViewModels;
 using Orders.Views;
 using Prism;
 using Prism.Ioc;
+using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
 
@@ -39,9 +40,44 @@ namespace Orders
             containerRegistry.RegisterSingleton<SettingsServices>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
+            Register<RootMasterDetailPage, RootMasterDetailViewModel>(containerRegistry);
             Register<FakeSplashPage, FakeSplashViewModel>(containerRegistry);
             Register<WelcomePage, WelcomePageTablet, WelcomeViewModel>(containerRegistry);
             Register<WelcomeLoggedPage, WelcomeLoggedViewModel>(containerRegistry);
+            Register<LoginPage, LoginPageTablet, LoginViewModel>(containerRegistry);
+            Register<ForgotPasswordPage, ForgotPasswordTablet, ForgotPasswordViewModel>(containerRegistry);
+            Register<RegisterPage, RegisterViewModel>(containerRegistry);
+            Register<ProfilePage, ProfileViewModel>(containerRegistry);
+            Register<ContactPage, ContactPageTablet, ContactViewModel>(containerRegistry);
+            Register<AccountPageTablet, AccountViewModel>(containerRegistry);
+            Register<PaymentMethodPage, PaymentMethodViewModel>(containerRegistry);
+            Register<AddPaymentPage, AddPaymentViewModel>(containerRegistry);
+            Register<HostedPaymentPage, HostedPaymentViewModel>(containerRegistry);
+            Register<AddressEditPage, AddressEditViewModel>(containerRegistry);
+            Register<NewAddressPage, NewAddressViewModel>(containerRegistry);
+            Register<BuddyCardPage, BuddyCardViewModel>(containerRegistry);
+            Register<RewardsPage, RewardsViewModel>(containerRegistry);
+            Register<LoyaltyPage, LoyaltyViewModel>(containerRegistry);
+            Register<NotificationsPage, NotificationsViewModel>(containerRegistry);
+            Register<SelectStoreMapPage, SelectStoreMapViewModel>(containerRegistry);
+            Register<SearchAddressPage, SearchAddressViewModel>(containerRegistry);
+            Register<SearchStorePage, SearchStoreViewModel>(containerRegistry);
+            Register<StoreMenuPage, StoreMenuPageTablet, NewStoreMenuViewModel>(containerRegistry);
+            Register<OrderDetailPage, OrderDetailViewModel>(containerRegistry);
+            Register<CartUpSellPage, CartUpSellViewModel>(containerRegistry);
+            Register<PaymentDetailPage, PaymentDetailViewModel>(containerRegistry);
+            Register<DealsPage, DealsViewModel>(containerRegistry);
+            Register<DealWizardPage, DealWizardViewModel>(containerRegistry);
+            Register<SignupRewardProgramPage, SignupRewardProgramViewModel>(containerRegistry);
+            Register<OrderPlacedPage, OrderPlacedPageTablet, OrderPlacedViewModel>(containerRegistry);
+            Register<OrderHistoryPage, OrderHistoryViewModel>(containerRegistry);
+            Register<OrderPendingPage, OrderPendingViewModel>(containerRegistry);
+            Register<TrackOrderPage, TrackOrderViewModel>(containerRegistry);
+            Register<WebViewPage, WebViewViewModel>(containerRegistry);
+
+            // A view that binds its view model itself (ViewModelLocator.AutowireViewModel), outside
+            // the Views namespace that the naming convention expects.
+            ViewModelLocationProvider.Register<UserConfigurationBar, UserConfigurationBarViewModel>();
         }
 
         static void Register<TView, TViewModel>(IContainerRegistry containerRegistry)

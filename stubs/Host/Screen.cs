@@ -13,7 +13,7 @@ namespace Orders.Host
 {
     public class Screen
     {
-        private static readonly object HeaderKey = new object(), FooterKey = new object(), EmptyKey = new object();
+        private static readonly object HeaderKey = new object(), FooterKey = new object();
         private readonly List<Line> _lines = new List<Line>();
         private readonly ConditionalWeakTable<Element, Dictionary<(object, object), View>> _views = new ConditionalWeakTable<Element, Dictionary<(object, object), View>>();
         private HashSet<View> _used = new HashSet<View>();
@@ -136,7 +136,7 @@ namespace Orders.Host
                 _lines.Add(new Line { Text = $"Page {page.GetType().Name}: {Clean(page.Title)}" });
                 foreach (var item in page.ToolbarItems.Where(t => t.IsEnabled))
                 {
-                    Add(0, "Toolbar", item.Text, () => ((IMenuItemController)item).Activate());
+                    Add(0, "Toolbar", item.Text ?? Describe(item.IconImageSource), () => ((IMenuItemController)item).Activate());
                 }
                 Walk(page, 0);
                 foreach (var view in used.Where(v => !_used.Contains(v)))
@@ -159,7 +159,7 @@ namespace Orders.Host
 
         private void RenderDialog(Dialog dialog)
         {
-            Add(0, "Dialog", dialog.Title);
+            _lines.Add(new Line { Text = "Dialog: " + Clean(dialog.Title) });
             Add(0, "Label", dialog.Message);
             if (dialog.Placeholder != null)
             {
@@ -202,7 +202,7 @@ namespace Orders.Host
                 case Label label:
                     if (!collapse || tap != null)
                     {
-                        Add(depth, "Label", LabelText(label), tap);
+                        Add(depth, "Label", Clean(LabelText(label)) is var text && text.Length > 0 || tap == null ? text : Name(label), tap);
                     }
                     foreach (var span in label.FormattedText?.Spans.Where(s => s.GestureRecognizers.Count > 0) ?? Enumerable.Empty<Span>())
                     {
@@ -231,7 +231,7 @@ namespace Orders.Host
                 case WebView web:
                     Add(depth, "WebView", (web.Source as UrlWebViewSource)?.Url ?? "(html)");
                     return;
-                case ActivityIndicator busy:
+                case Xamarin.Forms.ActivityIndicator busy:
                     Add(depth, "Busy", busy.IsRunning ? "running" : "");
                     return;
                 case ListView list:
@@ -259,9 +259,9 @@ namespace Orders.Host
 
         private void WalkInput(InputView input, int depth)
         {
-            var kind = input.GetType().Name;
-            var text = string.IsNullOrEmpty(input.Text) ? $"({input.Placeholder})" : $"{input.Placeholder}: {(input is Entry e && e.IsPassword ? "****" : input.Text)}";
-            Add(depth, kind, text, null, Enabled(input, t =>
+            var text = input is Entry e && e.IsPassword && !string.IsNullOrEmpty(e.Text) ? "****" : input.Text;
+            var placeholder = string.IsNullOrEmpty(input.Placeholder) ? "" : string.IsNullOrEmpty(text) ? $"({input.Placeholder})" : input.Placeholder + ": ";
+            Add(depth, input.GetType().Name, placeholder + text, null, Enabled(input, t =>
             {
                 input.Text = t;
                 (input as Entry)?.SendCompleted();
@@ -273,12 +273,7 @@ namespace Orders.Host
         {
             var structured = items as StructuredItemsView;
             WalkExtra(items, HeaderKey, structured?.Header, structured?.HeaderTemplate, depth);
-            var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (source.Count == 0)
-            {
-                WalkExtra(items, EmptyKey, items.EmptyView, items.EmptyViewTemplate, depth);
-            }
-            foreach (var item in source)
+            foreach (var item in items.ItemsSource?.Cast<object>().ToList() ?? new List<object>())
             {
                 WalkItem(items, item, depth);
             }
@@ -293,19 +288,8 @@ namespace Orders.Host
             var mark = "";
             if (items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None)
             {
-                var selected = selectable.SelectionMode == SelectionMode.Single ? Equals(selectable.SelectedItem, item) : selectable.SelectedItems.Contains(item);
-                mark = selected ? " (selected)" : "";
-                tap = () =>
-                {
-                    if (selectable.SelectionMode == SelectionMode.Single)
-                    {
-                        selectable.SelectedItem = item;
-                    }
-                    else if (!selectable.SelectedItems.Remove(item))
-                    {
-                        selectable.SelectedItems.Add(item);
-                    }
-                };
+                mark = Equals(selectable.SelectedItem, item) ? " (selected)" : "";
+                tap = () => selectable.SelectedItem = item;
             }
             else if (items is CarouselView carousel)
             {
@@ -328,7 +312,7 @@ namespace Orders.Host
             _collapse = collapse;
         }
 
-        // Header, footer, group header or empty view: a view, a template, or plain text.
+        // Header or footer: a view, a template, or plain text.
         private void WalkExtra(Element owner, object key, object value, DataTemplate template, int depth)
         {
             if (value is View view)
@@ -450,6 +434,11 @@ namespace Orders.Host
 
         private static string Disabled(VisualElement element) => IsEnabled(element) ? "" : " (disabled)";
 
+        private static string Describe(ImageSource image) => image is FontImageSource ? "(icon)" : image?.ToString();
+
+        // An element without text goes by its AutomationId or x:Name.
+        private static string Name(Element element) => $"({element.AutomationId ?? element.StyleId ?? "icon"})";
+
         private static string LabelText(Label label) =>
             label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
 
@@ -463,7 +452,8 @@ namespace Orders.Host
             var summary = string.Join(" | ", texts.Select(Clean).Where(t => t.Length > 0));
             if (summary.Length == 0)
             {
-                summary = Clean(element.GetType().GetProperty("Text")?.GetValue(element) as string ?? element.AutomationId ?? string.Join(" | ", images));
+                summary = Clean(element.GetType().GetProperty("Text")?.GetValue(element) as string ?? string.Join(" | ", images));
+                summary = summary.Length > 0 ? summary : Name(element);
             }
             return summary.Length > 80 ? summary.Substring(0, 77) + "..." : summary;
         }
@@ -480,7 +470,7 @@ namespace Orders.Host
             }
             if (element.GetType().GetProperty("Source")?.GetValue(element) is ImageSource image)
             {
-                images.Add(image.ToString());
+                images.Add(Describe(image));
             }
             foreach (var child in element.LogicalChildren)
             {

@@ -52,4 +52,12 @@ namespace Prism.Mvvm
             return view.Assembly.GetType(name);
         }
     }
+
+    /// <summary>
+    /// Names the view model of a view whose type the naming convention does not lead to.
+    /// </summary>
+    public static class ViewModelLocationProvider
+    {
+        public static void Register<TView, TViewModel>() => ViewModelLocator.Register(typeof(TView), typeof(TViewModel));
+    }
 }

@@ -13,12 +13,6 @@ namespace Orders.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomizerPage : ContentPageBase
     {
-        public CustomizerPage()
-        {
-            InitializeComponent();
-            BindingContextChanged += OnBindingContextChanged;
-        }
-
         /// <summary>
         /// The attached property's value defaults to "Selected" when none has been set.
         /// </summary>
@@ -241,17 +235,6 @@ namespace Orders.Views
             itemGrid.Children.Add(separator);
 
             return itemGrid;
-        }
-
-        /// <summary>
-        /// Page resources shadow application resources. A key missing from both throws from the
-        /// application dictionary lookup.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using Expander = Xamarin.CommunityToolkit.UI.Views.Expander;
 
 namespace Orders.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomizerPage : ContentPageBase
     {
         private object CreateOptionExpander()

@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Orders.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomizerPage : ContentPageBase
     {
-        public CustomizerPage ()
-        {
-            InitializeComponent ();
-        }
-
         /// <summary>
         /// Builds one option group view: main options always listed, extra options inside a
         /// collapsible Expander.

@@ -2,7 +2,11 @@ namespace Orders.Views
 {
     public partial class CustomizerPage : ContentPageBase
     {
-        public CustomizerPage() => InitializeComponent();
+        public CustomizerPage()
+        {
+            InitializeComponent();
+            LoadTemplates();
+        }
 
         protected override void OnAppearing()
         {

@@ -17,6 +17,8 @@ namespace Orders.Views
 		{
 			// Builds the XAML-defined controls; named elements are null until this call runs.
 			InitializeComponent();
+			BindableLayout.SetItemTemplate(payments, CreatePaymentItemTemplate());
+			BindableLayout.SetItemTemplate(paymentMethods, new DataTemplate(CreatePaymentMethodCard));
 		}
         
     }

@@ -8,25 +8,12 @@ namespace Orders.Views
 		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private void InitializeComponent()
 		{
-			if (global::Xamarin.Forms.Internals.ResourceLoader.IsEnabled)
-			{
-				var resourceLoader = new global::Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(PersonalInformationTemplate).GetTypeInfo().Assembly.GetName(), ResourcePath = "Views/Shopping/Templates/PersonalInformationTemplate.xaml", Instance = this };
-				if (global::Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(resourceLoader))
-				{
-					__InitComponentRuntime ();
-					return;
-				}
-			}
-			if (global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null && global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider (GetType ()) != null) {
-				__InitComponentRuntime (); return;
-			}
-
 			var checkboxFrameStyle = new Style(typeof(Frame));
 			checkboxFrameStyle.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = false });
 			checkboxFrameStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = 4f });
 			checkboxFrameStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 20d });
 			checkboxFrameStyle.Setters.Add(new Setter { Property = VisualElement.WidthRequestProperty, Value = 20d });
-			checkboxFrameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) });
+			checkboxFrameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) });
 			checkboxFrameStyle.Setters.Add(new Setter { Property = Frame.BorderColorProperty, Value = FindResource("AccentColor") });
 			checkboxFrameStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Start });
 			checkboxFrameStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Start });

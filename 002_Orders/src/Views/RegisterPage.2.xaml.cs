@@ -5,14 +5,6 @@ namespace Orders.Views
 {
 	public partial class RegisterPage : ContentPageBase
 	{
-		public RegisterPage()
-			: base(ViewModelLocator.RegisterPageViewModelKey)
-		{
-			// This local method builds the whole layout in code; it must run after the base
-			// constructor so page resources exist for GetResource.
-			InitializeComponent ();
-		}
-
 		private void InitializeComponent()
 		{
 			NavigationPage.SetHasNavigationBar(this, false);
@@ -25,7 +17,7 @@ namespace Orders.Views
 					new Setter { Property = Frame.CornerRadiusProperty, Value = 4f },
 					new Setter { Property = VisualElement.HeightRequestProperty, Value = 20d },
 					new Setter { Property = VisualElement.WidthRequestProperty, Value = 20d },
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+					new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) },
 					new Setter { Property = Frame.BorderColorProperty, Value = GetResource("AccentColor") },
 					new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Start },
 					new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Start }

@@ -1,0 +1,60 @@
+extern alias srv;
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Orders.Host;
+using Prism;
+using Prism.Ioc;
+using Xunit;
+using Server = srv::Orders.Server;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Orders.Tests
+{
+    /// <summary>
+    /// The program as it starts: the server stand-in on a free loopback port, a new stand-in
+    /// device, and App on the host stand-in's headless platform, pointed at that server.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        readonly WebApplication _server;
+
+        public AppSession()
+        {
+            Environment.SetEnvironmentVariable("ORDERS_DEVICE_DIR", Directory.CreateTempSubdirectory("orders-device").FullName);
+            _server = Server.ServerHost.Start(0);
+            HeadlessPlatform.Init();
+            HeadlessPlatform.Start(() => new App(new TestPlatform(Server.ServerHost.BaseUrl(_server))));
+            Screen = new Screen();
+        }
+
+        public Screen Screen { get; }
+
+        public string Page => Screen.CurrentPage.GetType().Name;
+
+        public string Render() => Screen.Render();
+
+        public void Tap(string text) => Screen.Tap(text);
+
+        public void Dispose()
+        {
+            HeadlessPlatform.Invoke(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false));
+            _server.StopAsync().GetAwaiter().GetResult();
+        }
+
+        class TestPlatform : IPlatformInitializer
+        {
+            readonly string _baseUrl;
+
+            public TestPlatform(string baseUrl) => _baseUrl = baseUrl;
+
+            public void RegisterTypes(IContainerRegistry containerRegistry)
+            {
+                new PlatformInitializer().RegisterTypes(containerRegistry);
+                containerRegistry.RegisterInstance(new Configuration { BaseUrl = _baseUrl });
+            }
+        }
+    }
+}
