@@ -19,7 +19,7 @@ namespace Shared
 		/// Gets or sets the template1.
 		/// </summary>
 		/// <value>The template1.</value>
-		public DataTemplate Template1 { get; set; }
+		public ControlTemplate Template1 { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value2.
@@ -31,7 +31,7 @@ namespace Shared
 		/// Gets or sets the template2.
 		/// </summary>
 		/// <value>The template2.</value>
-		public DataTemplate Template2 { get; set; }
+		public ControlTemplate Template2 { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value3.
@@ -43,7 +43,7 @@ namespace Shared
 		/// Gets or sets the template3.
 		/// </summary>
 		/// <value>The template3.</value>
-		public DataTemplate Template3 { get; set; }
+		public ControlTemplate Template3 { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value4.
@@ -55,7 +55,7 @@ namespace Shared
 		/// Gets or sets the template4.
 		/// </summary>
 		/// <value>The template4.</value>
-		public DataTemplate Template4 { get; set; }
+		public ControlTemplate Template4 { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value5.
@@ -67,7 +67,7 @@ namespace Shared
 		/// Gets or sets the template5.
 		/// </summary>
 		/// <value>The template5.</value>
-		public DataTemplate Template5 { get; set; }
+		public ControlTemplate Template5 { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value6.
@@ -79,13 +79,13 @@ namespace Shared
 		/// Gets or sets the template6.
 		/// </summary>
 		/// <value>The template6.</value>
-		public DataTemplate Template6 { get; set; }
+		public ControlTemplate Template6 { get; set; }
 
 		/// <summary>
 		/// Gets or sets the other template.
 		/// </summary>
 		/// <value>The other template.</value>
-		public DataTemplate OtherTemplate { get; set; }
+		public ControlTemplate OtherTemplate { get; set; }
 
 		/// <summary>
 		/// Converts the string value to control template.

@@ -63,6 +63,7 @@ namespace Orders
             Register<SearchAddressPage, SearchAddressViewModel>(containerRegistry);
             Register<SearchStorePage, SearchStoreViewModel>(containerRegistry);
             Register<StoreMenuPage, StoreMenuPageTablet, NewStoreMenuViewModel>(containerRegistry);
+            Register<CustomizerPage, CustomizerViewModel>(containerRegistry);
             Register<OrderDetailPage, OrderDetailViewModel>(containerRegistry);
             Register<CartUpSellPage, CartUpSellViewModel>(containerRegistry);
             Register<PaymentDetailPage, PaymentDetailViewModel>(containerRegistry);

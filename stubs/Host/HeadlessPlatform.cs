@@ -186,9 +186,12 @@ namespace Orders.Host
         }
 
         // What Page.DisplayAlert, DisplayActionSheet and DisplayPromptAsync ask of the platform.
+        // MessagingCenter holds its subscribers weakly: this one lives as long as the platform.
+        private static readonly object DialogSubscriber = new object();
+
         private static void SubscribeDialogs()
         {
-            var me = new object();
+            var me = DialogSubscriber;
             MessagingCenter.Subscribe<Page, AlertArguments>(me, Page.AlertSignalName, (p, a) =>
                 Show(a.Title, a.Message, null, new[] { a.Accept, a.Cancel }, (i, d) => a.SetResult(a.Accept != null && i == 0), () => a.SetResult(false)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(me, Page.ActionSheetSignalName, (p, a) =>

@@ -243,6 +243,13 @@ namespace Orders.Host
                 case SwipeView swipe:
                     WalkSwipeView(swipe, depth);
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    // A map's pins are markers a finger taps, as the map renderer reports them.
+                    foreach (var pin in map.Pins.ToList())
+                    {
+                        Add(depth, "Pin", pin.Label, () => pin.SendMarkerClick());
+                    }
+                    return;
             }
             if (tap != null)
             {

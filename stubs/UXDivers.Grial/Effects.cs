@@ -13,7 +13,8 @@ namespace UXDivers.Grial
         Bottom = 2,
         Left = 4,
         Right = 8,
-        All = Top | Bottom | Left | Right
+        All = Top | Bottom | Left | Right,
+        SafeArea = All
     }
 
     public enum BorderStyle
