@@ -158,6 +158,17 @@ namespace Orders.Host
 
         public static IReadOnlyList<Page> Popups => PopupNavigation.Instance.PopupStack;
 
+        /// <summary>What renderers do before a page is drawn: its views laid out on the screen.</summary>
+        internal static void LayOut(Page page)
+        {
+            foreach (var view in page.Descendants().OfType<VisualElement>())
+            {
+                view.IsPlatformEnabled = true;
+            }
+            page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            page.ForceLayout();
+        }
+
         // What a renderer does when pages come on and off the screen.
         internal static void UpdateShown()
         {
@@ -177,6 +188,10 @@ namespace Orders.Host
                 page.SendAppearing();
             }
             _shown = shown;
+            foreach (var page in shown.OfType<ContentPage>())
+            {
+                WebViewLoader.Update(page);
+            }
         }
 
         private static void Crash(Exception e)
@@ -343,11 +358,22 @@ namespace Orders.Host
             HeadlessPlatform.Messages.Enqueue("the app quit");
         }
 
-        // Text views measure a line of 8 dp characters; others take what they are given.
+        // Text views measure lines of 8 dp characters, 20 dp high; others take what they are given.
+        // A label wraps to its width: up to MaxLines when set, else to one line when it truncates
+        // or does not wrap, as Label documents.
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
-            var text = (view as Label)?.Text ?? (view as Button)?.Text ?? "";
-            return new SizeRequest(new Size(Math.Min(text.Length * 8, widthConstraint), 20));
+            var label = view as Label;
+            var text = label?.Text ?? (view as Button)?.Text ?? "";
+            var lines = 1;
+            if (label != null && !double.IsInfinity(widthConstraint) && widthConstraint >= 8)
+            {
+                var perLine = (int)(widthConstraint / 8);
+                lines = Math.Max(1, (text.Length + perLine - 1) / perLine);
+                var wraps = label.LineBreakMode == LineBreakMode.WordWrap || label.LineBreakMode == LineBreakMode.CharacterWrap;
+                lines = label.MaxLines > 0 ? Math.Min(lines, label.MaxLines) : wraps ? lines : 1;
+            }
+            return new SizeRequest(new Size(Math.Min(text.Length * 8, widthConstraint), 20 * lines));
         }
     }
 

@@ -133,10 +133,16 @@ namespace Orders.Host
             {
                 var used = _used;
                 _used = new HashSet<View>();
+                HeadlessPlatform.LayOut(page);
                 _lines.Add(new Line { Text = $"Page {page.GetType().Name}: {Clean(page.Title)}" });
                 foreach (var item in page.ToolbarItems.Where(t => t.IsEnabled))
                 {
                     Add(0, "Toolbar", item.Text ?? Describe(item.IconImageSource), () => ((IMenuItemController)item).Activate());
+                }
+                // The navigation bar shows the page's own title view.
+                if (page.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetTitleView(page) is View titleView)
+                {
+                    Walk(titleView, 0);
                 }
                 Walk(page, 0);
                 foreach (var view in used.Where(v => !_used.Contains(v)))
@@ -226,7 +232,8 @@ namespace Orders.Host
                     Add(depth, "CheckBox", check.IsChecked ? "checked" : "unchecked", Enabled(check, () => check.IsChecked = !check.IsChecked));
                     return;
                 case Picker picker:
-                    Add(depth, "Picker", $"{picker.Title}: {picker.SelectedItem}", null, Enabled(picker, t => Pick(picker, t)));
+                    // The picker shows the display text of its choice (ItemDisplayBinding), as its renderer does.
+                    Add(depth, "Picker", $"{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null)}", null, Enabled(picker, t => Pick(picker, t)));
                     return;
                 case WebView web:
                     Add(depth, "WebView", (web.Source as UrlWebViewSource)?.Url ?? "(html)");
@@ -241,6 +248,11 @@ namespace Orders.Host
                     WalkItemsView(items, depth);
                     return;
                 case SwipeView swipe:
+                    // A tap on the swipe view itself (not on a swipe item) reaches its gestures.
+                    if (tap != null)
+                    {
+                        Add(depth++, "Tap SwipeView", Summary(swipe), tap);
+                    }
                     WalkSwipeView(swipe, depth);
                     return;
                 case Xamarin.Forms.Maps.Map map:
@@ -370,6 +382,11 @@ namespace Orders.Host
         // through NotifyRowTapped (selection, ItemTapped).
         private void WalkListView(ListView list, int depth)
         {
+            if (list.IsPullToRefreshEnabled)
+            {
+                // The pull-down gesture, as the renderer sends it.
+                Add(depth, "Refresh", list.IsRefreshing ? "refreshing" : "pull down", () => ((IListViewController)list).SendRefreshing());
+            }
             WalkExtra(list, HeaderKey, list.Header, list.HeaderTemplate, depth);
             var cells = list.TemplatedItems;
             for (var i = 0; i < cells.Count; i++)

@@ -51,20 +51,26 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PopAsync(bool animate = true)
         {
-            return OnMainThread(() =>
+            // The page on top now is the one that goes, even when the caller pushes another
+            // popup before the animated close ends.
+            var page = _stack.LastOrDefault();
+            return OnMainThread(animate, () =>
             {
-                if (_stack.Count == 0)
+                if (page == null)
                 {
                     throw new InvalidOperationException("No page in PopupStack.");
                 }
 
-                Remove(_stack[_stack.Count - 1]);
+                if (_stack.Contains(page))
+                {
+                    Remove(page);
+                }
             });
         }
 
         public Task PopAllAsync(bool animate = true)
         {
-            return OnMainThread(() =>
+            return OnMainThread(animate, () =>
             {
                 // Only the pages present now are closed, top first; a popup pushed by a closing
                 // page's handlers stays.
@@ -79,7 +85,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            return OnMainThread(() =>
+            return OnMainThread(animate, () =>
             {
                 if (!_stack.Contains(page))
                 {
@@ -96,6 +102,18 @@ namespace Rg.Plugins.Popup.Services
             _stack.Remove(page);
             ((IPageController)page).SendDisappearing();
             page.Parent = null;
+        }
+
+        // An animated close ends after the caller's next steps, as the disappearing animation
+        // runs first: the page goes (and its OnDisappearing runs) on a later turn of the UI thread.
+        private static async Task OnMainThread(bool animate, Action action)
+        {
+            if (animate)
+            {
+                await Task.Yield();
+            }
+
+            await OnMainThread(action);
         }
 
         private static Task OnMainThread(Action action)

@@ -26,10 +26,29 @@ namespace Orders.Server
                 return Results.Json(s.StatusOf(s.Keep(body, priced, user, now), now), Json);
             });
 
-            app.MapGet("/status/order", (string orderGuid, ServerState s) =>
+            app.MapGet("/status/order", (string orderGuid, HttpContext ctx, ServerState s) =>
             {
                 var order = s.FindOrder(orderGuid);
-                return order == null ? Results.NotFound() : Results.Json(s.StatusOf(order, DateTime.UtcNow), Json);
+                if (order == null)
+                    return Results.NotFound();
+
+                // A contactless order links the page where the customer says they are here.
+                var status = s.StatusOf(order, DateTime.UtcNow);
+                if (status.Contactless)
+                    status.ContactlessUrl = $"{ctx.Request.Scheme}://{ctx.Request.Host}/order/contactless/{order.Data.OrderGuid}";
+
+                return Results.Json(status, Json);
+            });
+
+            // The contactless page: opening it tells the store the customer is here.
+            app.MapGet("/order/contactless/{orderGuid}", (string orderGuid, ServerState s) =>
+            {
+                var order = s.FindOrder(orderGuid);
+                if (order == null || !(order.Data.OrderDetails?.Contactless ?? false))
+                    return Results.NotFound();
+
+                order.ArrivedUtc ??= DateTime.UtcNow;
+                return Results.Content($"<html><body><h1>Thanks, you are here</h1><p>{order.Store.DivisionName} will bring order {order.Number} out to you.</p></body></html>", "text/html");
             });
 
             app.MapGet("/order/history", (string locationGuid, string orderGuid, HttpContext ctx, ServerState s) =>
@@ -56,6 +75,11 @@ namespace Orders.Server
             {
                 if (body == null || body.Rating < 1 || body.Rating > 5)
                     return Message("Please choose a rating from 1 to 5");
+
+                // A rating sent for an order (the home's unrated card) leaves it rated.
+                var order = s.FindOrder(body.OrderGuid);
+                if (order != null)
+                    order.Rated = true;
 
                 s.Ratings.Add(body);
                 return Done();

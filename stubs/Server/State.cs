@@ -56,7 +56,7 @@ namespace Orders.Server
         public DiscountData Discount { get; set; }
     }
 
-    public record UserSeed(AccountData Account, string Password, List<UserAddressData> Addresses, List<int> CardIds, List<RewardData> Rewards, List<OrderSeed> Orders);
+    public record UserSeed(AccountData Account, string Password, List<UserAddressData> Addresses, List<int> CardIds, List<RewardData> Rewards, List<OrderSeed> Orders, List<UserPaymentData> Payments);
 
     public record OrderSeed(double PlacedHoursAgo, bool Rated, OrderData Order);
 
@@ -81,6 +81,7 @@ namespace Orders.Server
         public DateTime PlacedUtc { get; set; }
         public DateTime? EstimatedOut { get; set; }
         public bool Rated { get; set; }
+        public DateTime? ArrivedUtc { get; set; }
         public OrderStatusData Totals { get; set; }
     }
 
@@ -118,6 +119,7 @@ namespace Orders.Server
                     Rewards = seed.Rewards ?? new List<RewardData>()
                 };
                 user.Account.Id = _nextUserId++;
+                user.Payments.AddRange(seed.Payments ?? new List<UserPaymentData>());
                 foreach (var address in user.Addresses)
                 {
                     address.Id = _nextAddressId++;

@@ -34,9 +34,42 @@ namespace Orders.Tests
 
         public string Page => Screen.CurrentPage.GetType().Name;
 
+        /// <summary>What the server stand-in keeps, for a test's own setup and checks.</summary>
+        public Server.ServerState ServerState => Server.ServerHost.State(_server);
+
         public string Render() => Screen.Render();
 
         public void Tap(string text) => Screen.Tap(text);
+
+        /// <summary>From the guest welcome page: signed in as the demo user, on the logged-in home.</summary>
+        public void SignIn()
+        {
+            Tap("LOGIN");
+            LogIn();
+            Assert.Equal("WelcomeLoggedPage", Page);
+        }
+
+        /// <summary>The login page filled in with the demo user's email and password, and sent.</summary>
+        public void LogIn()
+        {
+            Screen.Type(Screen.Find("Label: Email") + 1, "demo@example.com");
+            Screen.Type(Screen.Find("Label: Password") + 1, "Passw0rd1");
+            Tap("Button: LOGIN");
+        }
+
+        /// <summary>
+        /// As a guest: Pickup, a store picked on the map (not by location), Downtown Burbank, for
+        /// now: its menu.
+        /// </summary>
+        public void OpenMenu()
+        {
+            Tap("PICKUP");
+            Tap("SELECT STORE");
+            Tap("Pin: Downtown Burbank");
+            Tap("Downtown Burbank |");
+            Tap("FOR NOW");
+            Assert.Equal("StoreMenuPage", Page);
+        }
 
         public void Dispose()
         {

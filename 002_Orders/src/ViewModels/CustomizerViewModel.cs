@@ -119,21 +119,23 @@ namespace Orders.ViewModels
                 itemData = await StoreServices.GetItem(_storeGuid, -1, (int)StorageServices.OrderType, _itemId);
             }
 
-            Item = new CustomizableItem(itemData,
-                                        SessionServices.OutOfStockItems,
-                                        previousConfiguration,
-                                        previousShortcutItems,
-                                        _deal,
-                                        _sectionIndex);
+            // The item is shown once it is configured: the size selector takes only the first size
+            // it is given from the view model (its own selection replaces the binding).
+            var item = new CustomizableItem(itemData,
+                                            SessionServices.OutOfStockItems,
+                                            previousConfiguration,
+                                            previousShortcutItems,
+                                            _deal,
+                                            _sectionIndex);
 
             // An edited cart item is loaded only when it matches this item or one of its shortcut
             // items. Otherwise the fresh configuration is kept.
             if (parameters.TryGetValue("EditingItem", out _editingItem))
             {
-                if(_editingItem != null && (_editingItem.ItemId == Item.Id || _editingItem.ShortcutItems.Any(x => x.ItemId == Item.ShortcutId)))
+                if(_editingItem != null && (_editingItem.ItemId == item.Id || _editingItem.ShortcutItems.Any(x => x.ItemId == item.ShortcutId)))
                 {
-                    Item.ClearConfigurator();
-                    Item.PopulateConfigurator(_editingItem);
+                    item.ClearConfigurator();
+                    item.PopulateConfigurator(_editingItem);
                 }
             }
 
@@ -143,10 +145,12 @@ namespace Orders.ViewModels
             {
                 if(_orderItem != null)
                 {
-                    Item.ClearConfigurator();
-                    Item.PopulatePreOrder(_orderItem);
+                    item.ClearConfigurator();
+                    item.PopulatePreOrder(_orderItem);
                 }
             }
+
+            Item = item;
         }
 
         private async Task OnConfigureAttributes(object param)
@@ -352,7 +356,9 @@ namespace Orders.ViewModels
             }
             else
             {
-                await DialogServices.DisplayAlertAsync("Action Required", "Configurator not valid (This message will be changed :D)", DefaultErrorOkButton);
+                // The first group (or size) still to be completed is named and opened.
+                Item.OnShowInvalidGroup();
+                await DialogServices.DisplayAlertAsync("Action Required", Item.NextInvalidGroup, DefaultErrorOkButton);
             }
         }
 

@@ -23,7 +23,7 @@ namespace Orders.ViewModels
             CartData cart = this.StorageServices.Cart;
 
             DiscountResult result = await this.AddDiscount(discount, cart, promoCode: promoCode);
-            // Ok, InvalidPin and OnlyValidAtMultipleLocations keep the cart as it is; any other
+            // Apply, MissBuddyCard and OnlyValidAtMultipleLocations keep the cart as it is; any other
             // failure rebuilds the cart by rank and retries once, and the retried result is what
             // gets returned.
             if (result.Result != DiscountResultType.Apply && result.Result != DiscountResultType.MissBuddyCard && result.Result != DiscountResultType.OnlyValidAtMultipleLocations)

@@ -25,6 +25,7 @@ namespace Orders.ViewModels
         private int _stepsCount;
         private int _selectedStepIndex;
         private bool _navigatedFromCart;
+        private bool _navigatedFromDeals;
         private DiscountStep _selectedStep;
         private int _steperIndex;
         private string _description;
@@ -197,6 +198,9 @@ namespace Orders.ViewModels
             parameters.TryGetValue(
                 "FromCart",
                 out _navigatedFromCart);
+            parameters.TryGetValue(
+                "FromDeals",
+                out _navigatedFromDeals);
 
             if (parameters.TryGetValue(
                 "Deal",
@@ -376,16 +380,11 @@ namespace Orders.ViewModels
                 var params_ = parameters;
                 Vibration.Vibrate();
 
-                // Opened from the cart, the wizard sits one level deeper, so three pages are
-                // popped instead of two.
-                if (_navigatedFromCart)
-                {
-                    await this.NavigationService.NavigateAsync("../../../OrderDetailViewModel", params_);
-                }
-                else
-                {
-                    await this.NavigationService.NavigateAsync("../../OrderDetailViewModel", params_);
-                }
+                // The wizard is popped, and so are the deals page and the cart when they sit
+                // below it (menu banner: one page, cart reward or deals: two, deals from the
+                // cart: three).
+                var path = "../" + (_navigatedFromDeals ? "../" : "") + (_navigatedFromCart ? "../" : "");
+                await this.NavigationService.NavigateAsync(path + "OrderDetailViewModel", params_);
             }
             else
             {

@@ -214,11 +214,11 @@ namespace Orders.ViewModels
         async Task ApplyDiscount(DiscountData discount)
         {
             var result = await ApplyDeal(discount, "");
-            // NeedsData opens the wizard only for packages. For any other deal, NeedsData falls
+            // Wizard opens the wizard only for packages. For any other deal, Wizard falls
             // through to the alert.
             if (result.Result == DiscountResultType.Wizard && discount.IsPackage)
             {
-                NavigationParameters p = new NavigationParameters { { "Deal", discount }, { "FromCart", _navigatedFromCart } };
+                NavigationParameters p = new NavigationParameters { { "Deal", discount }, { "FromCart", _navigatedFromCart }, { "FromDeals", true } };
                 await NavigationService.NavigateAsync("DealWizardViewModel", p, useModalNavigation: false);
             }
             else if (result.Result == DiscountResultType.Apply)

@@ -188,6 +188,13 @@ namespace Orders.ViewModels
                 // recording a transaction.
                 if (!d.ContainsKey(HostedPaymentStatus) || d[HostedPaymentStatus] != CompleteStatus)
                 {
+                    // A declined card comes back with the processor's message, which the user sees.
+                    var message = GetValue(d, nameof(HostedPaymentTransaction.ExpressResponseMessage));
+                    if (!string.IsNullOrEmpty(message))
+                    {
+                        await DialogServices.DisplayAlertAsync(string.Empty, $"The card payment was not completed: {message}", DefaultErrorOkButton);
+                    }
+
                     await NavigationService.GoBackAsync();
                     return;
                 }

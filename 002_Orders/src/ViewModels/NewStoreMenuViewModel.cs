@@ -243,9 +243,6 @@ namespace Orders.ViewModels
         {
             var outOfStockItems = SessionServices.OutOfStockItems;
 
-            // This walks a fresh enumeration of _items, so the wrappers it changes are not the
-            // ones stored in _categoryItems. Only the DisableItem branch reaches the category
-            // copies.
             foreach (var item in _items)
             {
                 // Unconfigurable items are always disabled. The copies of them inside the category
@@ -355,11 +352,9 @@ namespace Orders.ViewModels
             }
 
             _templates = storeMenu.Templates;
-            // This is a deferred query, so every enumeration of _items builds fresh ItemWrapper
-            // instances. A wrapper found here by one lookup is not the same object as one found by
-            // a later lookup, so enable or disable changes made through one do not show on the
-            // other.
-            _items = storeMenu.Items.Select(x => new ItemWrapper(x));
+            // One wrapper per item, shared by the search list and every category list, so enable
+            // or disable changes show wherever the item is listed.
+            _items = storeMenu.Items.Select(x => new ItemWrapper(x)).ToList();
             MobileAllowSearch = storeMenu.MobileAllowSearch;
 
             SetHeaderImages(storeMenu);
@@ -631,9 +626,6 @@ namespace Orders.ViewModels
 
                         if (item != null)
                         {
-                            // The shadow setting is written onto the wrapper taken from _items.
-                            // Because _items is a deferred query, that setting stays only on this
-                            // wrapper.
                             item.ShowItemShadows = _showItemShadows;
                             categoryItems.Add(item);
                         }

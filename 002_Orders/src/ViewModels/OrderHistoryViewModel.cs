@@ -136,6 +136,10 @@ namespace Orders.ViewModels
                 .OrderByDescending(x => x.PlacedDate)
                 .Select(x => new PendingOrder(x))
                 .ToList();
+
+            // The menu and home badges follow the pending count.
+            SessionServices.OrderHistoryCount = PendingOrders.Count;
+            EventAggregator.GetEvent<PendingOrderCountEvent>().Publish(PendingOrders.Count);
         }
 
         private Task OnRefresh()

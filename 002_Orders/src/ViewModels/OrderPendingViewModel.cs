@@ -107,8 +107,8 @@ namespace Orders.ViewModels
             var orderStatus = await OrderServices.OrderStatus(_orderGuid);
             OrderStatus = orderStatus;
 
-            // Contactless arrival applies only to Ahead orders. A Contactless flag on other order
-            // types is ignored.
+            // Contactless arrival applies only to Ahead (pickup) orders. A Contactless flag on other
+            // order types is ignored.
             IsContactless = OrderStatus.OrderTypeId == (int)OrderType.Pickup && OrderStatus.Contactless;
             IsDelivery = OrderStatus.OrderTypeId == (int)OrderType.Delivery;
 
@@ -130,8 +130,7 @@ namespace Orders.ViewModels
             }
 
             
-            // Pin type by order type: Delivery gives DestinyCar, Ahead gives InverseStore, and
-            // anything else gives StoreOrTablet.
+            // Pin type by order type: Delivery gives DeliveryCar, and any other type InverseStore.
             var pin = new CustomMapPin
             {
                 Label = OrderStatus.Address,
@@ -157,7 +156,21 @@ namespace Orders.ViewModels
         {
             // Pins is null until the first refresh completes. Until then the command does nothing.
             var outPin = Pins?.FirstOrDefault();
-            if (outPin != null)
+            if (outPin != null && OrderStatus.ProgressStatus == (int)OrderProgressStatus.Away)
+            {
+                // An order on its way is followed on the track page, from the store to the pin's
+                // destination.
+                var parameters = new NavigationParameters
+                {
+                    { "isNavigate", false },
+                    { "HasEstimatedOut", OrderStatus.EstimatedOut.HasValue },
+                    { "EstimatedOut", OrderStatus.EstimatedOut?.ToString("h:mm tt") },
+                    { "StorePosition", new Position(OrderStatus.Latitude, OrderStatus.Longitude) },
+                    { "UserPosition", outPin.Position },
+                };
+                await NavigationService.NavigateAsync(nameof(TrackOrderViewModel), parameters, true, true);
+            }
+            else if (outPin != null)
             {
                 var store = new XamarinEssentials.Location(outPin.Position.Latitude, outPin.Position.Longitude);
                 var placemark = new XamarinEssentials.Placemark

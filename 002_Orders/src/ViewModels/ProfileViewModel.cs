@@ -210,7 +210,7 @@ namespace Orders.ViewModels
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
             // Tells the previous page whether to reload. This is set only after a successful
-            // password reset request or profile save.
+            // profile save.
             parameters.Add("Refresh", _mustRefresh);
 
             base.OnNavigatedFrom(parameters);
@@ -274,19 +274,10 @@ namespace Orders.ViewModels
 
         private async Task OnChangePassword()
         {
-            var result = await ExecuteBlocking(OnboardingServices.ForgotPassword,
-                StorageServices.UserData.Email);
-            // A message in the result counts as a rejection and is shown as an error, even when
-            // the call succeeded. The success path runs only when there is no message.
-            if (result != null && result.Succeeded && result.Result != null && !string.IsNullOrEmpty(result.Result.Message))
+            var changed = await new Views.ChangePasswordDialog().ChangePassword();
+            if (changed)
             {
-                await DialogServices.DisplayAlertAsync(DefaultErrorTitle, result.Result.Message, DefaultErrorOkButton);
-            }
-            else if (result.Succeeded)
-            {
-                _mustRefresh = true;
-                await DialogServices.DisplayAlertAsync(string.Empty,
-                    "A reset password request has been sent to the email you provided", DefaultErrorOkButton);
+                await DialogServices.DisplayAlertAsync(string.Empty, "Your password has been changed", DefaultErrorOkButton);
             }
         }
 

@@ -19,7 +19,7 @@ namespace Orders.ViewModels
         public RequestLocationViewModel(TaskCompletionSource<RequestLocationResult> tsc, OrderType orderType)
         {
             _tsc = tsc;
-            // Only Pasapalo orders start with an address required.
+            // Only delivery orders start with an address required.
             UseAddress = orderType == OrderType.Delivery;
             RequestLocationCommand = new XCommand(OnRequestLocation);
             TypeAddressCommand = new XCommand(OnTypeAddress);

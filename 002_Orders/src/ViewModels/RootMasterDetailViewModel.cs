@@ -63,6 +63,7 @@ namespace Orders.ViewModels
             {
                 mainMenuEntries.Add(CreateNavigationMenuEntry<WelcomeLoggedViewModel>("HOME", "Account and Order Options", "\ue940"));
                 mainMenuEntries.Add(CreateNavigationMenuEntry<OrderHistoryViewModel>("ORDER HISTORY", "Recall a prior order", "\ue93f", true, true, EventAggregator, MenuBadgeType.PendingOrders));
+                mainMenuEntries.Add(CreateNavigationMenuEntry<NotificationsViewModel>("NOTIFICATIONS", "News about your orders", MobileOrderIconFont.Bell, true, true, EventAggregator, MenuBadgeType.Notifications));
             }
             else
             {

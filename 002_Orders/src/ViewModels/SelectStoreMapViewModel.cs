@@ -75,6 +75,7 @@ namespace Orders.ViewModels
             SelectFavoriteStoreCommand = new XCommand(p => OnSelectFavoriteStore(p));
             RemoveFavoriteStore = new XCommand(p => OnRemoveFavoriteStore(p));
             RemoveFavoriteAddress = new XCommand(p => OnRemoveFavoriteAddress(p));
+            ChangeOrderTypeCommand = new XCommand(OnChangeOrderType);
         }
 
         #endregion
@@ -183,6 +184,44 @@ namespace Orders.ViewModels
 
         #region Methods
 
+        /// <summary>
+        /// The parameters that open this map for an order type (from the welcome pages and the
+        /// order type changes). Without a location fix the user is asked first: sharing the
+        /// location makes the map use it, and pickup and dine-in preselect the nearest store;
+        /// otherwise delivery opens the address search and pickup and dine-in show every store.
+        /// Null when the prompt was dismissed.
+        /// </summary>
+        public static async Task<NavigationParameters> ParametersFor(OrderType orderType)
+        {
+            var useUserLocation = true;
+            if (await LocationHelper.GetUserLocation() == null)
+            {
+                var answer = await new Orders.Views.RequestLocationDialog().RequestLocation(orderType);
+                if (!answer.Success)
+                {
+                    return null;
+                }
+
+                useUserLocation = answer.RequestLocation;
+            }
+
+            var parameters = new NavigationParameters
+            {
+                { "TempOrderType", orderType },
+            };
+
+            if (useUserLocation)
+            {
+                parameters.Add("UseUserLocation", true);
+                if (orderType != OrderType.Delivery)
+                {
+                    parameters.Add("PreselectStore", true);
+                }
+            }
+
+            return parameters;
+        }
+
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
             // These parameters arrive when returning from the address search page.
@@ -222,7 +261,7 @@ namespace Orders.ViewModels
 
                     // Keeps the pin with the smallest Distance, and on a tie the earlier one.
                     // Distance is 0 for every store when no user location was known at build time.
-                    var nearestStore = Stores.Aggregate((s1, s2) => s1.Store.Distance < s2.Store.Distance ? s1 : s2);
+                    var nearestStore = Stores.Aggregate((s1, s2) => s1.Store.Distance <= s2.Store.Distance ? s1 : s2);
                     MoveAndSelectPinCommand?.Execute(nearestStore?.Store);
                 }
             }
@@ -312,7 +351,7 @@ namespace Orders.ViewModels
         private async Task SetFavoriteStores()
         {
             var favoriteStores = await AccountServices.GetFavoriteLocation(StorageServices.UserGuid);
-            // An empty or null result clears HasFavorites but leaves FavoriteStores as it was.
+            // An empty or null result empties the list, so a removed last favourite goes too.
             if (favoriteStores != null && favoriteStores.Count > 0)
             {
                 FavoriteStores =
@@ -322,6 +361,7 @@ namespace Orders.ViewModels
             }
             else
             {
+                FavoriteStores = new List<StoreItemData>();
                 HasFavorites = false;
             }
         }
@@ -363,6 +403,7 @@ namespace Orders.ViewModels
             }
             else
             {
+                Addresses = new List<Address>();
                 HasFavorites = false;
             }
         }
@@ -382,9 +423,10 @@ namespace Orders.ViewModels
 
             if (_deliveryServiceStores.Item2 != null)
             {
-                // The quote time comes from the first open store; it is null when none is open.
+                // The delivery quote time comes from the first open store; it is null when none
+                // is open.
                 var quoteTime = _deliveryServiceStores.Item2.Where(x => x.IsOpen).SelectMany(x => x.QuoteTimes)
-                    .FirstOrDefault();
+                    .FirstOrDefault(x => x.OrderType == (int)OrderType.Delivery);
 
                 bool storeIsOpen = _deliveryServiceStores.Item2.Any(x => x.IsOpen);
 
@@ -596,7 +638,7 @@ namespace Orders.ViewModels
             // First requires the store to carry a delivery quote time.
             var deliveryOrderType = store.QuoteTimes.First(x => x.OrderType == (int)OrderType.Delivery);
             // If the order time is not accepted, nothing is saved and the page stays.
-            if (!await SetTimedOrder(store, false, $"{address.StreetAddress}, {address.City} {address.StateName}", deliveryOrderType))
+            if (!await SetTimedOrder(store, true, $"{address.StreetAddress}, {address.City} {address.StateName}", deliveryOrderType))
             {
                 IsConfiguringAddressType = false;
                 return;
@@ -627,6 +669,24 @@ namespace Orders.ViewModels
 
             // An absolute URI replaces the navigation stack with the menu page.
             await NavigationService.NavigateAsync("/RootMasterDetailViewModel/NavigationPage/NewStoreMenuViewModel");
+        }
+
+        /// <summary>
+        /// The map is built for one order type, so another type replaces it with a new map.
+        /// </summary>
+        private async Task OnChangeOrderType()
+        {
+            var orderType = await new Orders.Views.SelectOrderTypeDialog().ChooseOrderType();
+            if (orderType == SelectedOrderType)
+            {
+                return;
+            }
+
+            var parameters = await ParametersFor(orderType);
+            if (parameters != null)
+            {
+                await NavigationService.NavigateAsync("../" + nameof(SelectStoreMapViewModel), parameters);
+            }
         }
 
         private async Task OnEditAddress()
@@ -749,7 +809,7 @@ namespace Orders.ViewModels
                         if ((_deliveryServiceStores.Item1 != 0 || _deliveryServiceStores.Item2 != null) && _deliveryServiceStores.Item2 != null)
                         {
                             var quoteTime = _deliveryServiceStores.Item2.Where(x => x.IsOpen).SelectMany(x => x.QuoteTimes)
-                                .FirstOrDefault();
+                                .FirstOrDefault(x => x.OrderType == (int)OrderType.Delivery);
                             bool storeIsOpen = _deliveryServiceStores.Item2.Any(x => x.IsOpen);
 
                             var deliveryAddress = currentStreet.ToDeliveryAddress();

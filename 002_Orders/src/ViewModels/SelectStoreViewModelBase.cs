@@ -86,9 +86,9 @@ namespace Orders.ViewModels
                 return;
             }
 
-            // mustChoose is false here, so an open store never shows the now-or-later dialog and
-            // just clears any schedule; a closed store still goes to the timed-order dialog.
-            if (!await SetTimedOrder(store, false))
+            // An open store offers now or later (unless AskOrderTime is off); a closed store goes
+            // to the timed-order dialog.
+            if (!await SetTimedOrder(store, true))
             {
                 // A cancel or refusal puts the screen back out of address-type configuration, and
                 // nothing is saved.

@@ -122,7 +122,7 @@ namespace Orders.ViewModels
 
                 // The previous page reads this key to learn the program settings changed, so the
                 // spelling must match there.
-                var resultParam = new NavigationParameters { { "UpdateMyJalveTraProgram", true } };
+                var resultParam = new NavigationParameters { { "UpdateMyLaRosasProgram", true } };
                 await NavigationService.GoBackAsync(resultParam, animated: true);
             }
 

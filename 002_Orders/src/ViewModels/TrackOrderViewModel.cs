@@ -47,7 +47,9 @@ namespace Orders.ViewModels
             // Without an "isNavigate" parameter no pins, title or estimate are set.
             if (parameters.TryGetValue("isNavigate", out bool isNavigate))
             {
-                // These pin positions are fixed in code, not taken from the order.
+                // The store and the user's positions come with the order.
+                parameters.TryGetValue("StorePosition", out Position storePosition);
+                parameters.TryGetValue("UserPosition", out Position userPosition);
                 Pins = new ObservableCollection<CustomMapPin>
                 {
                     new CustomMapPin 
@@ -56,7 +58,7 @@ namespace Orders.ViewModels
                         Address = "Store", 
                         Label = "Store", 
                         PinType = PinType.InverseStore, 
-                        Position = new Position(34.156906, -118.349562)
+                        Position = storePosition
                     },
                     new CustomMapPin 
                     { 
@@ -64,7 +66,7 @@ namespace Orders.ViewModels
                         Address = "User", 
                         Label = "User", 
                         PinType = PinType.DeliveryCar, 
-                        Position = new Position(34.161349, -118.353204)
+                        Position = userPosition
                     },
                 };
 
@@ -82,7 +84,7 @@ namespace Orders.ViewModels
                         Address = "Driver", 
                         Label = "Driver", 
                         PinType = PinType.DeliveryCar, 
-                        Position = new Position(34.161349, -118.353204)
+                        Position = userPosition
                     });
                 }
 

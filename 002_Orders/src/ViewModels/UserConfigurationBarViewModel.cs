@@ -105,18 +105,11 @@ namespace Orders.ViewModels
                 return;
             }
 
-            var parameters = new NavigationParameters
+            var parameters = await SelectStoreMapViewModel.ParametersFor(orderType);
+            if (parameters != null)
             {
-                { "TempOrderType", orderType },
-            };
-
-            if (orderType != OrderType.Delivery)
-            {
-                parameters.Add("UseUserLocation", true);
-                parameters.Add("PreselectStore", true);
+                await NavigationService.NavigateAsync(nameof(SelectStoreMapViewModel), parameters);
             }
-
-            await NavigationService.NavigateAsync(nameof(SelectStoreMapViewModel), parameters);
         }
 
         #endregion

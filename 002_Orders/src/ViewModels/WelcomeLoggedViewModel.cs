@@ -285,24 +285,15 @@ namespace Orders.ViewModels
         }
 
         /// <summary>
-        /// Opens the store map for the chosen type, as the guest home does: pickup and dine-in use
-        /// the user's location and preselect the nearest store; delivery opens the address search
-        /// when no delivery address is chosen.
+        /// Opens the store map for the chosen type, as the guest home does.
         /// </summary>
         private async Task OnSelectOrderType(OrderType orderType)
         {
-            var parameters = new NavigationParameters
+            var parameters = await SelectStoreMapViewModel.ParametersFor(orderType);
+            if (parameters != null)
             {
-                { "TempOrderType", orderType },
-            };
-
-            if (orderType != OrderType.Delivery)
-            {
-                parameters.Add("UseUserLocation", true);
-                parameters.Add("PreselectStore", true);
+                await NavigationService.NavigateAsync(nameof(SelectStoreMapViewModel), parameters);
             }
-
-            await NavigationService.NavigateAsync(nameof(SelectStoreMapViewModel), parameters);
         }
 
         /// <summary>
@@ -330,7 +321,7 @@ namespace Orders.ViewModels
         {
             if (param is CompletedOrder completedOrder)
             {
-                var orderRated = await new RateFoodDialog().RateFood(completedOrder.OrderGuid);
+                var orderRated = await new RateAppDialog().RateOrder(completedOrder.OrderGuid);
 
                 // A saved rating takes the order off the unrated cards.
                 if (orderRated)

@@ -101,24 +101,16 @@ namespace Orders.ViewModels
 
         /// <summary>
         /// Opens the store map for the chosen type without storing it; the type is stored with the
-        /// store once one is picked. Pickup and dine-in ask for the user's location and preselect
-        /// the nearest store. Delivery sends no UseUserLocation, so the map opens the address
-        /// search when no delivery address is chosen yet.
+        /// store once one is picked. The map uses the user's location when it is shared (see
+        /// SelectStoreMapViewModel.ParametersFor).
         /// </summary>
         private async Task OnSelectOrderType(OrderType orderType)
         {
-            var parameters = new NavigationParameters
+            var parameters = await SelectStoreMapViewModel.ParametersFor(orderType);
+            if (parameters != null)
             {
-                { "TempOrderType", orderType },
-            };
-
-            if (orderType != OrderType.Delivery)
-            {
-                parameters.Add("UseUserLocation", true);
-                parameters.Add("PreselectStore", true);
+                await NavigationService.NavigateAsync(nameof(SelectStoreMapViewModel), parameters);
             }
-
-            await NavigationService.NavigateAsync(nameof(SelectStoreMapViewModel), parameters);
         }
 
         /// <summary>

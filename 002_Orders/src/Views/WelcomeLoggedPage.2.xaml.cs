@@ -7,6 +7,12 @@ namespace Orders.Views
         public WelcomeLoggedPage()
         {
             InitializeComponent();
+
+            // The order cards that carry their tap replace the plain ones of the XAML.
+            var selector = (OrderPendingTemplateSelector)Resources["OrderPendingTemplateSelector"];
+            selector.ContinueOrderTemplate = ContinueOrderDataTemplate;
+            selector.PendingOrderTemplate = OrderPendingDataTemplate;
+            selector.UnratedOrderTemplate = UnratedOrderDataTemplate;
         }
 
         private DataTemplate ContinueOrderDataTemplate =>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace Orders.Api.Data
 {
@@ -32,8 +33,15 @@ namespace Orders.Api.Data
         public List<MessageData> Messages { get; set; }
     }
 
-    public class MessageData
+    /// <summary>
+    /// A notice. Closed raises PropertyChanged, so a notice closed on its page hides at once.
+    /// </summary>
+    public class MessageData : INotifyPropertyChanged
     {
+        private bool _closed;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public int Id { get; set; }
         public string Title { get; set; }
         public string Text { get; set; }
@@ -42,7 +50,16 @@ namespace Orders.Api.Data
         public string BannerMedium { get; set; }
         public string BannerVertical { get; set; }
         public bool Sticky { get; set; }
-        public bool Closed { get; set; }
+        public bool Closed
+        {
+            get => _closed;
+            set
+            {
+                _closed = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Closed)));
+            }
+        }
         public DateTime? ExpirationDate { get; set; }
+        public bool HasText => !string.IsNullOrEmpty(Text);
     }
 }
