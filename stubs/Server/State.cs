@@ -395,8 +395,14 @@ namespace Orders.Server
                 if (IsOutOfStock(store.LocationGuid, item.Id, size.SizeId))
                     return Refuse($"{item.Name} is out of stock");
 
-                var unit = size.Price;
-                foreach (var option in line.Options ?? new List<OrderItemOptionData>())
+                // The item's own options are priced as the app prices them (free options go to the
+                // dearest extras, halves by the pricing scheme); linked items' options per unit.
+                line.Options ??= new List<OrderItemOptionData>();
+                var configured = new CustomizableItem(item, new List<OutOfStockItemData>());
+                configured.ClearConfigurator();
+                configured.PopulatePreOrder(line);
+                var unit = size.Price + configured.ConfiguratorPrice;
+                foreach (var option in line.Options)
                 {
                     var leaf = FindOption(item.Id, option);
                     var optionSize = leaf?.Sizes?.FirstOrDefault(x => x.UnitOfMeasureId == size.Id);
@@ -405,6 +411,9 @@ namespace Orders.Server
 
                     if (leaf.OutOfStock || IsOutOfStock(store.LocationGuid, leaf.ItemId, size.SizeId))
                         return Refuse($"{leaf.Name} is out of stock");
+
+                    if (option.ParentLinkedItemId == item.Id)
+                        continue;
 
                     if (option.Quantity > leaf.DefaultQuantity)
                     {

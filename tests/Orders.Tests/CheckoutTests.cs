@@ -147,7 +147,20 @@ namespace Orders.Tests
         public void ASignedInUsersOrderIsRefusedForADeclinedCardThenPlacedWithCash()
         {
             using var app = new AppSession();
-            PickupToCheckout(app, "Pepperoni");
+            // Build Your Own with a topping on each half: the free topping covers both, on the
+            // server as in the app, so the amount due is the app's total.
+            app.OpenMenu();
+            app.Tap("Tap CategoryTemplate: Pizza");
+            app.Tap("Tap DailySpecialTemplate: Build Your Own");
+            app.Tap("Tap Grid: Sausage");
+            app.Screen.Tap(app.Screen.Find("Tap Grid: Sausage") + 3);
+            app.Tap("Tap Grid: Peppers");
+            app.Screen.Tap(app.Screen.Find("Tap Grid: Peppers") + 1);
+            app.Tap("Add to cart $10.99");
+            app.Tap("NO, THANKS");
+            app.Tap("Tap CardView: 1");
+            app.Tap("PROCEED TO CHECKOUT");
+            app.Tap("NO, GO TO CHECKOUT");
             app.Tap("Label: Login");
             app.LogIn();
             Assert.Equal("PaymentDetailPage", app.Page);
@@ -223,19 +236,15 @@ namespace Orders.Tests
             Assert.DoesNotContain("1111", app.Render());
         }
 
-        static void PickupToCheckout(AppSession app, string topping = null)
+        static void PickupToCheckout(AppSession app)
         {
             app.OpenMenu();
-            AddPizzaAndCheckOut(app, topping);
+            AddPizzaAndCheckOut(app);
         }
 
-        static void AddPizzaAndCheckOut(AppSession app, string topping = null)
+        static void AddPizzaAndCheckOut(AppSession app)
         {
             app.Tap("Tap DailySpecialTemplate: Cheese Pizza");
-            if (topping != null)
-            {
-                app.Tap(topping + " | Add");
-            }
             app.Tap("Add to cart");
             app.Tap("Tap CardView: 1");
             app.Tap("PROCEED TO CHECKOUT");
