@@ -9,7 +9,7 @@ namespace Orders.Tests
     public class CartTotalTests
     {
         [Fact]
-        public void Included_taxes_go_into_each_item_and_excluded_taxes_are_summed_per_tax()
+        public void IncludedTaxesGoIntoEachItemAndExcludedTaxesAreSummedPerTax()
         {
             var cart = CartData.Create();
             var pizza = cart.AddToCart(Customize(Pizza()));
@@ -31,7 +31,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void Excluded_taxes_are_rounded_on_the_sum_not_per_item()
+        public void ExcludedTaxesAreRoundedOnTheSumNotPerItem()
         {
             var cart = CartData.Create();
             var taxes = new List<TaxData> { new TaxData { TaxId = 1, TaxCodeId = 1, Name = "Sales Tax", Rate = 10m } };
@@ -45,7 +45,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void Discounts_come_off_before_the_taxes_are_worked_out()
+        public void DiscountsComeOffBeforeTheTaxesAreWorkedOut()
         {
             var cart = CartData.Create();
             var pizza = cart.AddToCart(Customize(Pizza()));
@@ -66,7 +66,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_percent_deal_hands_out_the_penny_lost_to_rounding()
+        public void APercentDealHandsOutThePennyLostToRounding()
         {
             var cart = CartData.Create();
             for (var i = 0; i < 3; i++)
@@ -83,7 +83,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_fixed_price_deal_spreads_the_difference_over_its_items()
+        public void AFixedPriceDealSpreadsTheDifferenceOverItsItems()
         {
             var cart = CartData.Create();
             var pizza = cart.AddToCart(Customize(Pizza()), new List<TaxData>());

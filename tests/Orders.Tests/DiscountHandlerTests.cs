@@ -22,7 +22,7 @@ namespace Orders.Tests
         [Theory]
         [InlineData(0, DiscountResultType.Apply)]
         [InlineData(1, DiscountResultType.NotAllow)]
-        public void A_scheduled_deal_applies_only_on_its_days(int dayOffset, DiscountResultType expected)
+        public void AScheduledDealAppliesOnlyOnItsDays(int dayOffset, DiscountResultType expected)
         {
             var day = DateTime.Today.AddDays(dayOffset).DayOfWeek;
             var deal = Deal();
@@ -48,7 +48,7 @@ namespace Orders.Tests
         [Theory]
         [InlineData(18.50, DiscountResultType.Apply)]
         [InlineData(18.51, DiscountResultType.NotAllow)]
-        public void A_deal_needs_the_subtotal_it_asks_for(decimal requirement, DiscountResultType expected)
+        public void ADealNeedsTheSubtotalItAsksFor(decimal requirement, DiscountResultType expected)
         {
             var deal = Deal();
             deal.SubtotalRequirement = requirement;
@@ -63,7 +63,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_deal_stops_at_its_maximum_uses()
+        public void ADealStopsAtItsMaximumUses()
         {
             var cart = PizzaAndWings();
             var deal = Deal();
@@ -75,7 +75,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_promo_code_stops_when_its_campaign_uses_are_spent()
+        public void APromoCodeStopsWhenItsCampaignUsesAreSpent()
         {
             var cart = PizzaAndWings();
             var deal = Deal();
@@ -91,7 +91,7 @@ namespace Orders.Tests
         [Theory]
         [InlineData(true, DiscountResultType.Wizard)]
         [InlineData(false, DiscountResultType.NotAllow)]
-        public void A_deal_missing_its_items_opens_the_wizard_only_for_a_package(bool isPackage, DiscountResultType expected)
+        public void ADealMissingItsItemsOpensTheWizardOnlyForAPackage(bool isPackage, DiscountResultType expected)
         {
             var cart = CartData.Create();
             cart.AddToCart(Customize(Pizza()));
@@ -113,7 +113,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_deal_on_an_empty_cart_asks_for_items_first()
+        public void ADealOnAnEmptyCartAsksForItemsFirst()
         {
             Assert.Equal(DiscountResultType.Wizard, DiscountHandler.TryAddDiscount(Deal(), CartData.Create()).Result);
         }

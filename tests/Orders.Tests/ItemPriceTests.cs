@@ -8,7 +8,7 @@ namespace Orders.Tests
     public class ItemPriceTests
     {
         [Fact]
-        public void Extras_use_the_free_option_first_then_credits_from_removed_defaults()
+        public void ExtrasUseTheFreeOptionFirstThenCreditsFromRemovedDefaults()
         {
             var pizza = Customize(Pizza(Toppings()));
 
@@ -33,7 +33,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void Price_deductions_apply_from_the_nth_extra_of_the_size()
+        public void PriceDeductionsApplyFromTheNthExtraOfTheSize()
         {
             var toppings = Toppings();
             toppings.FreeOptions = 0;
@@ -52,7 +52,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_required_group_needs_one_choice_and_a_single_choice_replaces_the_other()
+        public void ARequiredGroupNeedsOneChoiceAndASingleChoiceReplacesTheOther()
         {
             var sauces = Group(200, "Sauce", 0, 1,
                 Option(201, "Tomato", "OptionSelector", 0, 0),
@@ -77,7 +77,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void Going_over_the_group_maximum_makes_the_item_invalid()
+        public void GoingOverTheGroupMaximumMakesTheItemInvalid()
         {
             var pizza = Customize(Pizza(Toppings()));
             var olives = pizza.Find<QuantityOption>("Olives");
@@ -99,7 +99,7 @@ namespace Orders.Tests
         [Theory]
         [InlineData(PricingSchemeEnum.UseLeastExpensiveOptionOrSide, 1.00)]
         [InlineData(PricingSchemeEnum.UseMoreExpensiveOptionOrSide, 2.00)]
-        public void A_topping_on_one_half_costs_half_or_whole_by_pricing_scheme(PricingSchemeEnum scheme, decimal halfPrice)
+        public void AToppingOnOneHalfCostsHalfOrWholeByPricingScheme(PricingSchemeEnum scheme, decimal halfPrice)
         {
             var bacon = Option(301, "Bacon", "SplitQuantitySelector", 1.50m, 2.00m);
             bacon.PricingSchemeEnum = scheme;
@@ -116,7 +116,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void Advanced_half_and_half_prices_the_average_of_both_sides()
+        public void AdvancedHalfAndHalfPricesTheAverageOfBothSides()
         {
             var pizza = Customize(Pizza(Group(300, "Halves", 0, 4, Option(301, "Bacon", "SplitQuantitySelector", 1.50m, 2.00m))));
             var option = pizza.Find<SplitQuantityOption>("Bacon");

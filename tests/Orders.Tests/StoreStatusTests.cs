@@ -41,7 +41,7 @@ namespace Orders.Tests
         [InlineData(21.5, true, "Closing soon (reopens tomorrow at 11 AM)")]
         [InlineData(9, false, "Opens at 11 AM")]
         [InlineData(23, false, "Opens tomorrow at 11 AM")]
-        public void The_status_follows_the_store_local_time(double localHour, bool isOpen, string status)
+        public void TheStatusFollowsTheStoreLocalTime(double localHour, bool isOpen, string status)
         {
             var store = Store(localHour, Period(11, 22));
 
@@ -56,7 +56,7 @@ namespace Orders.Tests
         [InlineData(19, true)]
         [InlineData(1, true)]
         [InlineData(3, false)]
-        public void A_period_closing_the_next_day_is_open_past_midnight(double localHour, bool isOpen)
+        public void APeriodClosingTheNextDayIsOpenPastMidnight(double localHour, bool isOpen)
         {
             var store = Store(localHour, Period(18, 2));
 
@@ -69,7 +69,7 @@ namespace Orders.Tests
         [Theory]
         [InlineData(23, "Closed for Holiday")]
         [InlineData(15, "Opens at 3 PM")]
-        public void A_holiday_closes_the_store_until_it_ends(int holidayEnds, string status)
+        public void AHolidayClosesTheStoreUntilItEnds(int holidayEnds, string status)
         {
             var store = Store(12, Period(11, 22));
             var today = DateTime.UtcNow.AddHours(store.GmtOffset);
@@ -83,7 +83,7 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void A_store_that_does_not_offer_the_order_type_is_closed_with_its_reason()
+        public void AStoreThatDoesNotOfferTheOrderTypeIsClosedWithItsReason()
         {
             var store = Store(12, Period(11, 22));
             store.Pickup = false;
