@@ -249,6 +249,22 @@ namespace Orders.Tests
             Assert.True(demo.SendEmailNews);
         }
 
+        [Fact]
+        public void TheLoyaltyPageOpensFromTheFlyoutAndShowsTheLoyaltyCode()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            PickupMenu(app);
+            app.Screen.Menu();
+            app.Tap("Tap Grid: LOYALTY");
+            Assert.Equal("LoyaltyPage", app.Page);
+
+            app.Tap("Label: (icon)");
+            Assert.Equal("LoyaltyCodeDialog", app.Page);
+            app.Tap("Button: DONE");
+            Assert.Equal("LoyaltyPage", app.Page);
+        }
+
         // Welcome -> Delivery -> 123 Main St, a house -> Downtown Burbank -> now -> the menu.
         static void DeliveryMenu(AppSession app)
         {

@@ -202,6 +202,66 @@ namespace Orders.Tests
         }
 
         [Fact]
+        public void ANewAddressIsSavedFromTheFlyoutAndShowsAmongTheFavourites()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            app.Tap("SmallActionButtonTemplate: Pickup");
+            Choose(app, "SELECT STORE", "Pin: Downtown Burbank");
+            Choose(app, "Downtown Burbank |", "FOR NOW");
+            app.Screen.Menu();
+            app.Tap("Tap Grid: NEW ADDRESS");
+
+            // The server refuses an address it already holds and one that no store serves.
+            SaveAddress(app, "123 Main", "Item: 123 Main St");
+            Assert.Equal("This address is already saved", Alert(app));
+            SaveAddress(app, "100 State", "Item: 100 State St");
+            Assert.Equal("Address not found or not serviced", Alert(app));
+            SaveAddress(app, "500 Olive", "Item: 500 Olive Ave");
+            Assert.Equal("MainMenuPage", app.Page);
+
+            app.Tap("Tap Grid: HOME");
+            app.Tap("SmallActionButtonTemplate: Delivery");
+            app.Tap("TYPE ADDRESS");
+            Assert.Contains("Tap DeliveryAddressTemplate: 30-45 | min | 500 Olive Ave | Burbank", app.Render());
+        }
+
+        [Fact]
+        public void OnATabletTheAccountPageSavesATypedAddress()
+        {
+            HeadlessPlatform.Init();
+            Device.SetIdiom(TargetIdiom.Tablet);
+            try
+            {
+                using var app = new AppSession();
+                app.Tap("Login");
+                app.LogIn();
+                app.Tap("Tap Grid: demo@example.com");
+                app.Tap("Addresses");
+
+                app.Tap("SAVE CHANGES");
+                Assert.Equal("Complete required fields", Alert(app));
+                app.Screen.Type(app.Screen.Find("Label: Suite") - 1, "700 Magnolia");
+                foreach (var (label, text) in new[] { ("City", "Burbank"), ("State", "CA"), ("Zipcode", "915") })
+                {
+                    app.Screen.Type(app.Screen.Find("Label: " + label) + 1, text);
+                }
+                app.Tap("SAVE CHANGES");
+                Assert.Equal("Please enter a valid zip code", Alert(app));
+                app.Screen.Type(app.Screen.Find("Label: Zipcode") + 1, "91505");
+                app.Tap("SAVE CHANGES");
+
+                Assert.Equal("AccountPageTablet", app.Page);
+                var saved = app.ServerState.UserByEmail("demo@example.com").Addresses.Last();
+                Assert.Equal(("700 Magnolia Blvd", 300), (saved.StreetAddress, saved.StreetBlockId));
+            }
+            finally
+            {
+                Device.SetIdiom(TargetIdiom.Phone);
+            }
+        }
+
+        [Fact]
         public void TheOrderTypeChangesFromTheMapAndFromTheBar()
         {
             using var app = new AppSession();
@@ -286,6 +346,14 @@ namespace Orders.Tests
             app.Tap(locationAnswer);
         }
 
+
+        /// <summary>From the new address page: the street searched, the found one chosen and confirmed.</summary>
+        static void SaveAddress(AppSession app, string street, string found)
+        {
+            app.Tap("Button: Search");
+            Search(app, street);
+            Choose(app, found, "CONFIRM ADDRESS");
+        }
 
         /// <summary>Types a street; the search runs after a short pause in typing.</summary>
         static void Search(AppSession app, string street)

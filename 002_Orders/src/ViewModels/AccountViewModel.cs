@@ -31,6 +31,7 @@ namespace Orders.ViewModels
                 new AccountOption("Payment Methods", "View or delete saved credit cards", "\ue934", nameof(PaymentMethodViewModel), false),
                 new AccountOption("Buddy Card", "Add or view your Buddy Card(s)", "\ue930", nameof(BuddyCardViewModel), false),
                 new AccountOption("Rewards", "Redeem your rewards", "\ue97f", nameof(RewardsViewModel), false),
+                new AccountOption("Addresses", "Save a delivery address", "\ue949", nameof(AddressEditViewModel), false),
                 new AccountOption("Contact Us", "Tell us about our service", "\ue91e", nameof(ContactViewModel), true),
             };
 

@@ -64,6 +64,8 @@ namespace Orders.ViewModels
                 mainMenuEntries.Add(CreateNavigationMenuEntry<WelcomeLoggedViewModel>("HOME", "Account and Order Options", "\ue940"));
                 mainMenuEntries.Add(CreateNavigationMenuEntry<OrderHistoryViewModel>("ORDER HISTORY", "Recall a prior order", "\ue93f", true, true, EventAggregator, MenuBadgeType.PendingOrders));
                 mainMenuEntries.Add(CreateNavigationMenuEntry<NotificationsViewModel>("NOTIFICATIONS", "News about your orders", MobileOrderIconFont.Bell, true, true, EventAggregator, MenuBadgeType.Notifications));
+                mainMenuEntries.Add(CreateNavigationMenuEntry<NewAddressViewModel>("NEW ADDRESS", "Save a delivery address", MobileOrderIconFont.Location, true));
+                mainMenuEntries.Add(CreateNavigationMenuEntry<LoyaltyViewModel>("LOYALTY", "Your points and code", MobileOrderIconFont.Qr, true));
             }
             else
             {

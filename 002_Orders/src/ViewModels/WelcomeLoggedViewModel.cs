@@ -68,7 +68,7 @@ namespace Orders.ViewModels
             PaymentMethodsCommand = new XCommand(() => Navigate(nameof(PaymentMethodViewModel)));
             BuddyCardCommand = new XCommand(() => Navigate(nameof(BuddyCardViewModel)));
             RewardsCommand = new XCommand(() => Navigate(nameof(RewardsViewModel)));
-            ManageAccountCommand = new XCommand(() => Navigate(nameof(ProfileViewModel)));
+            ManageAccountCommand = new XCommand(() => Navigate(Xamarin.Forms.Device.Idiom == Xamarin.Forms.TargetIdiom.Tablet ? nameof(AccountViewModel) : nameof(ProfileViewModel)));
             LogoutCommand = new XCommand(OnLogout);
             RefreshCommand = new XCommand(OnRefresh);
         }
