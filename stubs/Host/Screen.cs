@@ -33,8 +33,24 @@ namespace Orders.Host
         /// <summary>The screen as numbered lines; the numbers are what Tap and Type take.</summary>
         public string Render() => HeadlessPlatform.Invoke(RenderOnUi);
 
-        /// <summary>Renders and returns the number of the first line containing text, or 0.</summary>
+        /// <summary>
+        /// Renders and returns the number of the first line containing text, or 0. An absent line
+        /// is looked for again for up to five seconds: the app's own Task.Delay waits and the work
+        /// between an HTTP response and its continuation are not seen by Settle, and may run late
+        /// on a busy machine.
+        /// </summary>
         public int Find(string text)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            int n;
+            while ((n = FindNow(text)) == 0 && watch.ElapsedMilliseconds < 5000)
+            {
+                HeadlessPlatform.Wait(0.1);
+            }
+            return n;
+        }
+
+        private int FindNow(string text)
         {
             Render();
             return _lines.FindIndex(l => l.Text.Contains(text, StringComparison.OrdinalIgnoreCase)) + 1;

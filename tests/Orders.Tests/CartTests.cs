@@ -55,7 +55,7 @@ namespace Orders.Tests
             app.Screen.Back();
             app.Tap("Label: Remove");
             Assert.Equal("StoreMenuPage", app.Page);
-            Assert.Equal(0, app.Screen.Find("PROCEED TO CHECKOUT"));
+            Assert.DoesNotContain("PROCEED TO CHECKOUT", app.Render());
         }
 
         [Fact]
