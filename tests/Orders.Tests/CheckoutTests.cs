@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -144,18 +146,19 @@ namespace Orders.Tests
         }
 
         [Fact]
-        public void ASignedInUsersOrderIsRefusedForADeclinedCardThenPlacedWithCash()
+        public void ASignedInUsersOrderIsRefusedForADeclinedCardThenPlacedWithCashAndReordered()
         {
             using var app = new AppSession();
             // Build Your Own with a topping on each half: the free topping covers both, on the
-            // server as in the app, so the amount due is the app's total.
+            // server as in the app, so the amount due is the app's total. Onions can take
+            // attributes, none chosen.
             app.OpenMenu();
             app.Tap("Tap CategoryTemplate: Pizza");
             app.Tap("Tap DailySpecialTemplate: Build Your Own");
             app.Tap("Tap Grid: Sausage");
             app.Screen.Tap(app.Screen.Find("Tap Grid: Sausage") + 3);
-            app.Tap("Tap Grid: Peppers");
-            app.Screen.Tap(app.Screen.Find("Tap Grid: Peppers") + 1);
+            app.Tap("Tap Grid: Onions");
+            app.Screen.Tap(app.Screen.Find("Tap Grid: Onions") + 2);
             app.Tap("Add to cart $10.99");
             app.Tap("NO, THANKS");
             app.Tap("Tap CardView: 1");
@@ -189,6 +192,15 @@ namespace Orders.Tests
             app.Tap("GO TO MENU");
             Assert.Equal("StoreMenuPage", app.Page);
             Assert.DoesNotContain("Tap CardView: 1", app.Render());
+
+            // Once done, its reorder brings the pizza back with its halves.
+            app.ServerState.OrdersOf(app.ServerState.UserByEmail("demo@example.com")).First().PlacedUtc = DateTime.UtcNow.AddHours(-1);
+            app.Screen.Menu();
+            app.Tap("Tap Grid: ORDER HISTORY");
+            app.Tap("REORDER");
+            screen = app.Render();
+            Assert.Contains("| Build Your Own | Medium • Left Half: Onions • Right Half: Sausage |", screen);
+            Assert.Contains("Label: " + total, screen);
         }
 
         [Fact]
