@@ -235,6 +235,7 @@ namespace Orders.Tests
             app.Tap("Button: Ok");
             Assert.Contains("You Saved:", app.Render());
             Assert.Contains("$1.99", app.Render());
+            Assert.Matches(@"1 items\s+\d+ Label: \$0\.00", app.Render());
 
             app.Tap("Toolbar: Deals");
             app.Tap("Click to Join");

@@ -597,6 +597,7 @@ namespace Orders.ViewModels
 						else{
 							await DialogServices.DisplayAlertAsync(string.Empty, discountResult.Message, DefaultErrorOkButton);
 						}
+						UpdateCartStatus();
 						UpdateCartItems();
 					}
 					else
