@@ -64,7 +64,7 @@ namespace Orders.Host
                 }
                 Device.PlatformServices = new HeadlessPlatformServices();
                 Device.Info = new HeadlessDeviceInfo();
-                Device.SetIdiom(TargetIdiom.Phone);
+                Device.SetIdiom(Enum.Parse<TargetIdiom>(Xamarin.Essentials.DeviceInfo.Idiom.ToString()));
                 Device.SetFlowDirection(FlowDirection.LeftToRight);
                 DependencyService.Register<ISystemResourcesProvider, HeadlessResources>();
                 DiagnosticListener.AllListeners.Subscribe(new HttpCounter());

@@ -251,6 +251,9 @@ namespace Orders.Host
                     // The picker shows the display text of its choice (ItemDisplayBinding), as its renderer does.
                     Add(depth, "Picker", $"{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null)}", null, Enabled(picker, t => Pick(picker, t)));
                     return;
+                case DatePicker date:
+                    Add(depth, "DatePicker", date.Date.ToString(date.Format));
+                    return;
                 case WebView web:
                     Add(depth, "WebView", (web.Source as UrlWebViewSource)?.Url ?? "(html)");
                     return;
@@ -465,10 +468,14 @@ namespace Orders.Host
             }
         }
 
-        // What a finger reaches: nothing on a disabled element or inside a disabled parent.
-        private static Action Enabled(VisualElement element, Action action) => IsEnabled(element) ? action : null;
+        // What a finger reaches: nothing on a disabled element or inside a disabled parent, nor an
+        // input-transparent view (the tap passes through it to what lies under it).
+        private static Action Enabled(VisualElement element, Action action) => IsEnabled(element) && !Transparent(element) ? action : null;
 
-        private static Action<string> Enabled(VisualElement element, Action<string> action) => IsEnabled(element) ? action : null;
+        private static Action<string> Enabled(VisualElement element, Action<string> action) => IsEnabled(element) && !Transparent(element) ? action : null;
+
+        private static bool Transparent(VisualElement element) =>
+            element.InputTransparent || element.Parent is Layout layout && layout.CascadeInputTransparent && Transparent(layout);
 
         private static bool IsEnabled(Element element) => !(element is VisualElement visual) || visual.IsEnabled && IsEnabled(visual.Parent);
 

@@ -1,5 +1,8 @@
 // Stand-in for Xamarin.Essentials' device and app information: the values of the stand-in
-// device, an Android phone run as a virtual device, with this build of the app.
+// device, an Android phone (a tablet when $ORDERS_DEVICE_IDIOM is Tablet) run as a virtual
+// device, with this build of the app.
+using System;
+
 namespace Xamarin.Essentials
 {
     public readonly struct DevicePlatform
@@ -27,6 +30,8 @@ namespace Xamarin.Essentials
 
         public static DeviceIdiom Phone { get; } = new DeviceIdiom("Phone");
 
+        public static DeviceIdiom Tablet { get; } = new DeviceIdiom("Tablet");
+
         public override string ToString() => _name ?? string.Empty;
     }
 
@@ -49,7 +54,8 @@ namespace Xamarin.Essentials
 
         public static DevicePlatform Platform => DevicePlatform.Android;
 
-        public static DeviceIdiom Idiom => DeviceIdiom.Phone;
+        public static DeviceIdiom Idiom =>
+            string.Equals(Environment.GetEnvironmentVariable("ORDERS_DEVICE_IDIOM"), "Tablet", StringComparison.OrdinalIgnoreCase) ? DeviceIdiom.Tablet : DeviceIdiom.Phone;
 
         public static DeviceType DeviceType => DeviceType.Virtual;
     }

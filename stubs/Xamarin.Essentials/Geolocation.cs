@@ -1,7 +1,10 @@
-// Stand-in for Xamarin.Essentials' Geolocation and Geocoding. The stand-in device has no location
-// fix and no geocoding service: locations come back null (as Essentials answers when no location
-// is available) and reverse geocoding finds no placemarks.
+// Stand-in for Xamarin.Essentials' Geolocation and Geocoding. The stand-in device's position is
+// $ORDERS_DEVICE_LOCATION, "latitude,longitude"; unset, it has no fix and locations come back null
+// (as Essentials answers when no location is available). It has no geocoding service: reverse
+// geocoding finds no placemarks.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -11,12 +14,14 @@ namespace Xamarin.Essentials
     {
         public static Task<Location> GetLastKnownLocationAsync()
         {
-            return Task.FromResult<Location>(null);
+            return GetLocationAsync();
         }
 
         public static Task<Location> GetLocationAsync()
         {
-            return Task.FromResult<Location>(null);
+            var position = Environment.GetEnvironmentVariable("ORDERS_DEVICE_LOCATION")?.Split(',', StringSplitOptions.RemoveEmptyEntries)
+                .Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            return Task.FromResult(position?.Length == 2 ? new Location(position[0], position[1]) : null);
         }
     }
 

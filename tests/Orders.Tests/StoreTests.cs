@@ -63,6 +63,19 @@ namespace Orders.Tests
             app.Screen.Back();
             Choose(app, "DELIVERY", "ENABLE LOCATION");
             Assert.Equal("SelectStoreMapPage", app.Page);
+
+            // With a position, in Chicago, nothing is asked and the nearest store is preselected.
+            app.Screen.Back();
+            Environment.SetEnvironmentVariable("ORDERS_DEVICE_LOCATION", "41.8827,-87.6233");
+            try
+            {
+                app.Tap("PICKUP");
+                Assert.Matches(@"Tap Grid: .*\| Lakeside Chicago \|", app.Render());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ORDERS_DEVICE_LOCATION", null);
+            }
         }
 
         [Fact]
