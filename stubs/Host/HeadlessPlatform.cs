@@ -38,6 +38,7 @@ namespace Orders.Host
         private static UiThread _ui;
         private static int _httpInFlight;
         private static readonly ConcurrentDictionary<object, DateTime> _timers = new ConcurrentDictionary<object, DateTime>();
+        private static int _appStarts;
         private static List<Page> _shown = new List<Page>();
 
         /// <summary>Messages the platform shows outside the page: opened URIs, crashes, quit.</summary>
@@ -78,6 +79,9 @@ namespace Orders.Host
         {
             Dialogs.Clear();
             Messages.Clear();
+            // The timers of an app started before end with it, as with its process on a phone.
+            Interlocked.Increment(ref _appStarts);
+            _timers.Clear();
             var app = Invoke(create);
             Invoke(app.SendStart);
             Settle(1000);
@@ -226,10 +230,11 @@ namespace Orders.Host
         internal static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             var key = new object();
+            var appStart = _appStarts;
             Timer timer = null;
             timer = new Timer(_ => Post(() =>
             {
-                if (callback())
+                if (appStart == _appStarts && callback())
                 {
                     _timers[key] = DateTime.UtcNow + interval;
                     timer.Change(interval, Timeout.InfiniteTimeSpan);

@@ -119,7 +119,8 @@ namespace Orders.Host
             }
             if (n < 1 || n > _lines.Count)
             {
-                throw new ArgumentOutOfRangeException(nameof(n), $"there is no line {n}");
+                // Line 0 is what Find gives for text not shown: the screen is told with it.
+                throw new ArgumentOutOfRangeException(nameof(n), $"there is no line {n}" + (n == 0 ? ", on:\n" + Render() : ""));
             }
             var action = pick(_lines[n - 1]) ?? throw new InvalidOperationException($"line {n} {refusal}");
             HeadlessPlatform.Invoke(action);
