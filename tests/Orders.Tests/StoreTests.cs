@@ -375,9 +375,10 @@ namespace Orders.Tests
             HeadlessPlatform.Wait(0.5);
         }
 
+        // A store's name stands before its address; a closed store shows "Closed" for its quote.
         static string[] Stores(AppSession app) =>
             app.Render().Split('\n').Where(x => x.Contains("Tap StoreTemplate"))
-                .Select(x => x.Split(" | ")[2]).ToArray();
+                .Select(x => x.Split(" | ")).Select(x => x[Array.FindIndex(x, p => p.Contains(", ")) - 1]).ToArray();
 
         /// <summary>The alert shown, answered with its first button.</summary>
         static string Alert(AppSession app)
