@@ -398,8 +398,8 @@ namespace Orders.Server
                 // The item's own options are priced as the app prices them (free options go to the
                 // dearest extras, halves by the pricing scheme); linked items' options per unit.
                 line.Options ??= new List<OrderItemOptionData>();
-                // The app sends no attribute list for an option that has none; the order keeps an
-                // empty one, as history and reorder read it.
+                // The app sends no attribute list for an option that takes attributes but has none
+                // chosen; the order keeps an empty one, as history and reorder read it.
                 line.Options.ForEach(x => x.Attributes ??= new List<AttributeData>());
                 var configured = new CustomizableItem(item, new List<OutOfStockItemData>());
                 configured.ClearConfigurator();
