@@ -361,10 +361,11 @@ namespace Shared
 			foreach (var item in items)
 			{
 				var outTaxes = item.Taxes.Where(x => !x.IsIncludedInPrice);
-				var alltotal = item.TotalPriceNoTaxes;
+				var alltotal = item.IsPriceOverwritten ? item.PriceOverwritten : item.TotalPriceNoTaxes;
 				foreach (var itemShortcutItem in item.ShortcutItems)
 				{
-					alltotal += itemShortcutItem.GetItemPrice(true, true, true);
+					if (!item.IsPriceOverwritten)
+						alltotal += itemShortcutItem.GetItemPrice(true, true, true);
 				}
 				alltotal -= GetItemDiscounts(item);
 
