@@ -193,7 +193,7 @@ namespace Shared
     public class GiftCardPayment : CartPayment
     {
         [JsonConstructor]
-        public GiftCardPayment(Guid id, string name, decimal amount, Guid seatId, string acount, string cv) : base(id, name, amount, seatId)
+        public GiftCardPayment(Guid id, string name, decimal amount, Guid seatId, [JsonProperty("Account")] string acount, string cv) : base(id, name, amount, seatId)
         {
             Account = acount;
             Cv = cv;
