@@ -1020,7 +1020,8 @@ namespace Shared
 
         private OptionBase GetOptionByItemId(int itemId)
         {
-            return Groups.SelectMany(x => x.Options).FirstOrDefault(x => x.ItemId == itemId);
+            return Groups.SelectMany(x => x.Options.Union(
+                x.MoreOptions)).FirstOrDefault(x => x.ItemId == itemId);
         }
 
         private void InitItem()
