@@ -50,7 +50,7 @@ namespace Shared
 
         public string StreetName => string.IsNullOrEmpty(StreetAddress)
             ? string.Empty
-            : StreetAddress.Substring(Number.Length > 0 ? (Number.Length + 1) : 0);
+            : StreetAddress.Substring(System.Math.Min(StreetAddress.Length, Number.Length > 0 ? (Number.Length + 1) : 0));
 
         public QuoteTime QuoteTime { get; set; }
 
