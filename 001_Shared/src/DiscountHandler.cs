@@ -184,6 +184,7 @@ namespace Shared
 					var maximunGrouping = discount.IsPromoCode ? section.MaximumGroupings : ((discount.Method == "Simple" || discount.Type == "FixedPrice")
 						                      ? 1 : 10000); //Max 1 in simple mode else 10000
 					var maximunGroupingApplied = 0;
+					var sectionStartCount = activeDiscount.DiscountItems.Count;
 
 					foreach (var rule in OrderRules(section.Rules, items, cart, discount))
 					{
@@ -266,11 +267,13 @@ namespace Shared
 					if (sectionRequeridItemsToApply <= maximunGroupingApplied)
 					{
 						// The grouping count runs across all rules of the section, so several
-						// rules together can meet RequiredItems. Units committed by an earlier
-						// section that fell short stay on the active discount.
+						// rules together can meet RequiredItems. Units committed by a section
+						// that fell short are removed before the next section is tried.
 						showDiscount = true;
 						break;
 					}
+
+					activeDiscount.DiscountItems.RemoveRange(sectionStartCount, activeDiscount.DiscountItems.Count - sectionStartCount);
 				}
 			}
 
