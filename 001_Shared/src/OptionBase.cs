@@ -165,7 +165,7 @@ namespace Shared
         /// </summary>
         public decimal GetAddonPriceValue(int sizeId)
         {
-            var size = _data.Sizes.FirstOrDefault(x => x.UnitOfMeasureId == sizeId);
+            var size = _data.Sizes?.FirstOrDefault(x => x.UnitOfMeasureId == sizeId);
 
             if (size != null)
             {
