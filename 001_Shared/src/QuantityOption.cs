@@ -105,7 +105,7 @@ namespace Shared
         /// </summary>
         public override double GetWholeQuantity()
         {
-            if (SelectedLightOption != LightOption.Normal)
+            if (SelectedLightOption != LightOption.Normal && Amount > 0)
             {
                 return 1;
             }
