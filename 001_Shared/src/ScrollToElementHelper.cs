@@ -82,7 +82,7 @@ namespace Shared
 			{
 				y = element.Y;
 				var parentElement = (VisualElement)element.Parent;
-				while (parentElement != null)
+				while (parentElement != null && parentElement != scrollView)
 				{
 					y += parentElement.Y;
 					parentElement = parentElement.Parent is VisualElement ? (VisualElement)parentElement.Parent : null;
