@@ -180,11 +180,11 @@ namespace Shared
 				&& schedulePeriods.Any(x => (x.CloseNextDay && x.OpensAt <= time)
 					 || (!x.CloseNextDay && x.OpensAt <= time && x.ClosesAt >= time));
 
-			// Covers the small hours of an overnight period that began the previous day; note this
-			// path skips the quote-time check.
+			// Covers the small hours of an overnight period that began the previous day; this
+			// path also applies the quote-time check.
 			if (!scheduledTimeValid && prevDaySchedulePeriods != null)
 			{
-				scheduledTimeValid = prevDaySchedulePeriods.Any(x => x.CloseNextDay && x.ClosesAt >= time);
+				scheduledTimeValid = timeWithQuote < scheduleTime && prevDaySchedulePeriods.Any(x => x.CloseNextDay && x.ClosesAt >= time);
 			}
 
 			bool inHolidayRestrictions = StoreHelper.IsInHolidayRestrictions(store.HolidaySchedulesData, scheduleTime.Date, scheduleTime.TimeOfDay);
@@ -233,6 +233,7 @@ namespace Shared
 
 			store.Schedule = currentSchedule;
 			store.TodayPeriods = currentSchedule[day];
+			store.IsOpen = false;
 
 			foreach (PeriodData period in currentSchedule[day])
 			{
@@ -379,7 +380,7 @@ namespace Shared
 		{
 			if (store.DeliveryAddressStatus != null)
 			{
-				foreach (var streetBlock in store.DeliveryAddressStatus.StreetBlockStatuses)
+				foreach (var streetBlock in store.DeliveryAddressStatus.StreetBlockStatuses ?? new List<StreetBlockStatus>())
 				{
 					if (streetBlock.StopDelivery && (!streetBlock.BadWeatherStreet || store.HavingBadWeather)
 						&& (!streetBlock.ExtendedDeliveryRange || !store.AllowingExtendedRange))
@@ -464,7 +465,7 @@ namespace Shared
 					restrictionEndTime = restrictionEndTime.AddDays(1);
 				}
 
-				if (store.TodayPeriods == null)
+				if (store.TodayPeriods == null || !store.TodayPeriods.Any())
 				{
 					return;
 				}
@@ -492,7 +493,8 @@ namespace Shared
 
 					return;
 				}
-				else if (restrictionEndTime.TimeOfDay > firstPeriod.OpensAt && now < restrictionEndTime)
+				else if (restrictionEndTime.TimeOfDay > firstPeriod.OpensAt && now < restrictionEndTime
+					&& (now >= restrictionStartTime || restrictionStartTime.TimeOfDay <= firstPeriod.OpensAt))
 				{
 					bool any = store.TodayPeriods.Any(x => x.OpensAt <= restriction.EndTime && (x.CloseNextDay || x.ClosesAt > restriction.EndTime));
 					var nextOpenPeriod = store.TodayPeriods.FirstOrDefault(x => x.OpensAt >= restriction.EndTime);
@@ -539,7 +541,7 @@ namespace Shared
 
 						return;
 					}
-					else if (store.IsOpen)
+					else if (store.IsOpen && now < restrictionEndTime)
 					{
 						store.StoreStatus = "Closed for Holiday";
 						store.IsOpen = false;
@@ -568,7 +570,7 @@ namespace Shared
 				store.ClosedOrClosing = true;
 				return;
 			}
-			else if (store.Schedule[(int)now.DayOfWeek].Count > 0)
+			else if (store.IsOpen && store.Schedule[(int)now.DayOfWeek].Count > 0)
 			{
 				string openTime = store.Schedule[(int)now.DayOfWeek].First().OpensAt.ToFormat();
 				string closeTime = store.Schedule[(int)now.DayOfWeek].Last().ClosesAt.ToFormat();
@@ -696,7 +698,7 @@ namespace Shared
 					dayAhead++;
 				}
 			}
-			while (string.IsNullOrEmpty(openAt));
+			while (string.IsNullOrEmpty(openAt) && dayAhead <= 7);
 
 			bool openTomorrow = dayAhead == 1;
 
