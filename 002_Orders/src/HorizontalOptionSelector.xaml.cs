@@ -93,6 +93,8 @@ namespace Orders
 
                         return;
                     }
+
+                    return;
                 }
 
                 // Clearing the selection (null) or having no ItemsSource neither scrolls nor runs
