@@ -18,7 +18,7 @@ namespace Orders
         /// A positive "NumberOfPages" parameter first pops that many pages without animation, then
         /// does one more normal back navigation.
         /// </summary>
-        public override Task<INavigationResult> GoBackAsync(INavigationParameters parameters)
+        public override async Task<INavigationResult> GoBackAsync(INavigationParameters parameters)
         {
             if (parameters != null)
             {
@@ -28,15 +28,19 @@ namespace Orders
                     {
                         for (var i = 0; i < numberOfPages; i++)
                         {
-                            // These calls are not awaited, so the pops start without waiting for
-                            // the previous one to finish.
-                            var result = base.GoBackAsync(parameters, false, false);
+                            // Each pop is awaited before the next one starts; a failed pop ends
+                            // the navigation with its result.
+                            var result = await base.GoBackAsync(parameters, false, false);
+                            if (!result.Success)
+                            {
+                                return result;
+                            }
                         }
                     }
                 }
             }
 
-            return base.GoBackAsync(parameters);
+            return await base.GoBackAsync(parameters);
         }
 
     }
