@@ -261,6 +261,7 @@ namespace Orders.ViewModels
                         { "EditingItem", _editingItem },
                         { "MainItemName", string.IsNullOrEmpty(_mainItemName) ? Item.Name : _mainItemName },
                         { "IsDealCart", _isDealCart },
+                        { "SectionIndex", _sectionIndex },
                         { "ItemSectionIndex", _itemSectionIndex },
                         { "Deal", _deal },
                         { "StoreGuid", _storeGuid },
