@@ -212,6 +212,11 @@ namespace Orders.ViewModels
                     deal,
                     _menuItems);
 
+                if (Steps == null)
+                {
+                    return;
+                }
+
                 // Excludes the trailing review step from the count.
                 StepsCount = Steps.Count - 1;
                 SelectedStepIndex = SteperIndex = 0;
