@@ -112,7 +112,7 @@ namespace Orders.ViewModels
 
             var appContinues = true;
             // An empty latest-version setting turns the update prompt off.
-            if (!string.IsNullOrEmpty(latestVersion) && string.Compare(currentVersion, latestVersion) < 0)
+            if (!string.IsNullOrEmpty(latestVersion) && CompareVersions(currentVersion, latestVersion) < 0)
             {
                 var updateRequired = Device.RuntimePlatform == Device.Android ? settings.AndroidUpdateRequired : settings.IOSUpdateRequired;
                 var upgrade = updateRequired.HasValue && updateRequired.Value;
@@ -139,6 +139,24 @@ namespace Orders.ViewModels
             }
 
             return appContinues;
+        }
+
+        private static int CompareVersions(string current, string latest)
+        {
+            var currentParts = (current ?? string.Empty).Split('.');
+            var latestParts = latest.Split('.');
+            for (var i = 0; i < Math.Max(currentParts.Length, latestParts.Length); i++)
+            {
+                var a = i < currentParts.Length ? currentParts[i] : "0";
+                var b = i < latestParts.Length ? latestParts[i] : "0";
+                int na = 0, nb = 0;
+                var result = int.TryParse(a, out na) && int.TryParse(b, out nb) ? na.CompareTo(nb) : string.Compare(a, b);
+                if (result != 0)
+                {
+                    return result;
+                }
+            }
+            return 0;
         }
 
         private void NotifyServerMobileSettings()
