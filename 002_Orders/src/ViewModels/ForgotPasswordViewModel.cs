@@ -50,9 +50,9 @@ namespace Orders.ViewModels
                 {
                     await DialogServices.DisplayAlertAsync(DefaultErrorTitle, orderItem.Result.Message, DefaultErrorOkButton);
                 }
-                else
+                else if (orderItem.Succeeded)
                 {
-                    // For any other result the screen closes first, so the confirmation appears
+                    // For a successful result the screen closes first, so the confirmation appears
                     // over the previous page.
                     await NavigationService.GoBackAsync();
                     await DialogServices.DisplayAlertAsync(string.Empty, "A reset password request has been sent to the email you provided.", DefaultErrorOkButton);
