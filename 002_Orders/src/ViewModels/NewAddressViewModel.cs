@@ -95,12 +95,12 @@ namespace Orders.ViewModels
 
             var result = await ExecuteBlocking(AccountServices.SubmitAddress, address);
             // A message in the result counts as a rejection: it is shown and the user stays on
-            // this page.
+            // this page, as after a failed request.
             if (result != null && result.Succeeded && result.Result != null && !string.IsNullOrEmpty(result.Result.Message))
             {
                 await DialogServices.DisplayAlertAsync(DefaultErrorTitle, result.Result.Message, DefaultErrorOkButton);
             }
-            else
+            else if (result.Succeeded)
             {
                 await NavigationService.GoBackAsync();
             }
