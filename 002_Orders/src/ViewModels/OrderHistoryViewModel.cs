@@ -212,7 +212,7 @@ namespace Orders.ViewModels
                 // the street name: "120 Main St" gives "120" and "Main St".
                 var arr2 = orderAddress.StreetAddress.Split(' ');
                 var street2 = arr2[0];
-                var streetName2 = orderAddress.StreetAddress.Substring(street2.Length > 0 ? street2.Length + 1 : 0);
+                var streetName2 = orderAddress.StreetAddress.Substring(street2.Length > 0 ? Math.Min(street2.Length + 1, orderAddress.StreetAddress.Length) : 0);
 
                 var addressSearch = await LookupServices.Address(street2, streetName2);
                 
@@ -313,7 +313,7 @@ namespace Orders.ViewModels
                     return;
                 }
 
-                if (!await AskTimedOrder(store))
+                if (!await AskTimedOrder(store, (OrderType)order.OrderType))
                     return;
             }
             else
@@ -389,10 +389,10 @@ namespace Orders.ViewModels
             await NavigationService.NavigateAsync("/RootMasterDetailViewModel/NavigationPage/NewStoreMenuViewModel/OrderDetailViewModel", navigationParams);
         }
 
-        private async Task<bool> AskTimedOrder(StoreItemData store)
+        private async Task<bool> AskTimedOrder(StoreItemData store, OrderType orderType)
         {
             var timedOrderDialog = new TimedOrderDialog();
-            var timedOrder = await timedOrderDialog.TimedOrder(store, StorageServices.OrderType);
+            var timedOrder = await timedOrderDialog.TimedOrder(store, orderType);
 
             // Null means the user cancelled the schedule dialog, and the recall stops.
             if (timedOrder == null)
