@@ -390,6 +390,7 @@ namespace Orders.ViewModels
         {
             if (StorageServices.OrderType != OrderType.Delivery)
             {
+                MinimumDeliveryAmount = 0;
                 ReachMinimumDeliveryAmount = true;
                 return;
             }
