@@ -216,7 +216,7 @@ namespace Orders.ViewModels
             // This is the earliest slot start on the store's current day: store time plus quote
             // time, cut to the minute, plus one minute. For example, 14:37:20 with a 30 minute
             // quote gives 15:07, so slots before 15:08 are skipped.
-            TimeSpan timeOfDay = new TimeSpan(storeNow.Hour, storeNow.Minute, 0).Add(TimeSpan.FromSeconds(60));
+            TimeSpan timeOfDay = new TimeSpan((storeNow.Date - _storeDate).Days, storeNow.Hour, storeNow.Minute, 0).Add(TimeSpan.FromSeconds(60));
             var yesterday = dayOfWeek == 0 ? 6 : dayOfWeek - 1;
             // Sunday is 0, so Saturday (6) comes before it. The schedule must hold a key for every
             // day 0 to 6, and a null list means that day is closed.
@@ -425,7 +425,7 @@ namespace Orders.ViewModels
             MinimumDate = _allowTimedOrders ? _storeDate : _storeDate.AddDays(1);
             // Setting Date already rebuilds the slots through its setter.
             Date = MinimumDate;
-            MinimumTime = MinimumDate == _storeDate ? _storeTime.TimeOfDay : _schedule[(int)MinimumDate.DayOfWeek].FirstOrDefault().OpensAt;
+            MinimumTime = MinimumDate == _storeDate ? _storeTime.TimeOfDay : _schedule[(int)MinimumDate.DayOfWeek]?.FirstOrDefault()?.OpensAt ?? TimeSpan.Zero;
             BuildTimes();
         }
 
@@ -470,7 +470,7 @@ namespace Orders.ViewModels
             // submit.
             CanSubmit = _schedule[today] != null &&
                 ((_schedule[today].Any(x => x.OpensAt <= Time && (x.CloseNextDay || x.ClosesAt >= Time)) ||
-                (_schedule[yesterday].Any(x => x.CloseNextDay && x.ClosesAt >= Time))));
+                (_schedule[yesterday] != null && _schedule[yesterday].Any(x => x.CloseNextDay && x.ClosesAt >= Time))));
         }
 
         private async Task OnDatePicker()
