@@ -298,12 +298,13 @@ namespace Orders.ViewModels
                 // Unlike ExecuteBlocking, Invoke is inside the try, so an exception thrown before
                 // a task is returned takes the same error path.
                 var task = loadFunc.Invoke();
-                // A task that has already completed returns true at once, with no loader and no
-                // change to PageState. isEmpty then stops finally from hiding a loader that was
-                // never shown.
+                // A task that has already completed successfully returns true at once, with no
+                // loader and no change to PageState. A faulted one throws here and takes the error
+                // path. isEmpty then stops finally from hiding a loader that was never shown.
                 if (task.IsCompleted)
                 {
                     isEmpty = true;
+                    await task;
                     return true;
                 }
 
