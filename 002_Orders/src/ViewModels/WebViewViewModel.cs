@@ -46,5 +46,10 @@ namespace Orders.ViewModels
             //Used to force the content to rise and don't get blocked by the keyboard
             KeyboardMargin = new Thickness(0, 0, 0, height);
         }
+
+        public override void Destroy()
+        {
+            DependencyService.Get<IKeyboardServices>().KeyboardHeightChanged -= KeyboardHeightChanged;
+        }
     }
 }
