@@ -356,7 +356,7 @@ namespace Orders.ViewModels
             if (store.DeliveryAddressStatus != null)
             {
                 //Add fee for the street
-                foreach (var status in store.DeliveryAddressStatus.StreetBlockStatuses)
+                foreach (var status in store.DeliveryAddressStatus.StreetBlockStatuses ?? new List<StreetBlockStatus>())
                 {
                     // A block with no schedule always applies its fee.
                     if (status.Schedule == null || StoreHelper.TimeIsInSchedule(status.Schedule, DateTime.Now))
@@ -403,7 +403,7 @@ namespace Orders.ViewModels
                 minimumDeliveryAmount = Math.Max(minimumDeliveryAmount, store.DeliveryAddressStatus.MinimumDeliveryAmount);
 
                 //Apply the minimum for the street
-                foreach (var status in store.DeliveryAddressStatus.StreetBlockStatuses)
+                foreach (var status in store.DeliveryAddressStatus.StreetBlockStatuses ?? new List<StreetBlockStatus>())
                 {
                     if (status.Schedule == null || StoreHelper.TimeIsInSchedule(status.Schedule, DateTime.Now))
                     {

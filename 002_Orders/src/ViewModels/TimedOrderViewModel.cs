@@ -378,7 +378,7 @@ namespace Orders.ViewModels
             // One matching restriction is enough to block the time. A restriction counts only when
             // it stops delivery. Bad-weather streets count only while the store has bad weather,
             // and extended-range streets are skipped while the extended range is allowed.
-            foreach (var restriction in _streetBlockRestrictions.StreetBlockStatuses)
+            foreach (var restriction in _streetBlockRestrictions.StreetBlockStatuses ?? new List<StreetBlockStatus>())
             {
                 if (!restriction.StopDelivery)
                 {
