@@ -915,7 +915,7 @@ namespace Orders.ViewModels
                 // gives "12" and "Main St".
                 var split = address.PrimaryAddress.Split(' ');
                 var streetNumber = split[0];
-                var streetName = address.PrimaryAddress.Substring(streetNumber.Length > 0 ? streetNumber.Length + 1 : 0);
+                var streetName = address.PrimaryAddress.Substring(streetNumber.Length > 0 ? Math.Min(streetNumber.Length + 1, address.PrimaryAddress.Length) : 0);
 
                 var searchResult = await ExecuteBackground<string, string, AddressData>(LookupServices.Address, streetNumber, streetName);
                 if (!searchResult.Succeeded)
