@@ -113,6 +113,22 @@ namespace Orders.Tests
         }
 
         [Fact]
+        public void APromoCodeSectionThatFallsShortLeavesNoItemsOnTheDeal()
+        {
+            var deal = Deal();
+            deal.IsPromoCode = true;
+            deal.Sections = new()
+            {
+                new SectionData { RequiredItems = 2, MaximumGroupings = 2, Rules = new() { new RuleData { ItemId = 1001, QuantityReceived = 1 } } },
+                new SectionData { RequiredItems = 1, MaximumGroupings = 1, Rules = new() { new RuleData { CategoryId = 2, QuantityReceived = 1 } } },
+            };
+
+            var result = DiscountHandler.TryAddDiscount(deal, PizzaAndWings(), promoCode: "WINGS");
+            Assert.Equal(DiscountResultType.Apply, result.Result);
+            Assert.Single(result.ActiveDiscount.DiscountItems);
+        }
+
+        [Fact]
         public void ADealOnAnEmptyCartAsksForItemsFirst()
         {
             Assert.Equal(DiscountResultType.Wizard, DiscountHandler.TryAddDiscount(Deal(), CartData.Create()).Result);

@@ -52,6 +52,26 @@ namespace Orders.Tests
         }
 
         [Fact]
+        public void ALightPortionClearedByAnotherChoiceNoLongerCountsTowardTheGroup()
+        {
+            var toppings = Toppings();
+            toppings.FreeOptions = 0;
+            toppings.MaximumOptions = 1;
+            toppings.Options[1].LightOption = LightOption.Light;
+            var pizza = Customize(Pizza(toppings));
+
+            var olives = pizza.Find<QuantityOption>("Olives");
+            olives.AddAmountCommand.Execute(null);
+            olives.SubAmountCommand.Execute(null);
+            Assert.Equal(1.50m - 0.75m, pizza.ConfiguratorPrice);
+
+            // With one choice allowed, Mushrooms clears the light Olives.
+            pizza.Find<QuantityOption>("Mushrooms").AddAmountCommand.Execute(null);
+            Assert.Equal(1.20m - 0.75m, pizza.ConfiguratorPrice);
+            Assert.True(pizza.IsConfigurationValid());
+        }
+
+        [Fact]
         public void ARequiredGroupNeedsOneChoiceAndASingleChoiceReplacesTheOther()
         {
             var sauces = Group(200, "Sauce", 0, 1,

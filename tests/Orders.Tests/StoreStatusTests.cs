@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading.Tasks;
 using Shared;
 using Xunit;
 
@@ -80,6 +81,32 @@ namespace Orders.Tests
             Assert.False(store.IsOpen);
             Assert.True(store.ClosedByHoliday);
             Assert.Equal(status, store.StoreStatus);
+        }
+
+        [Theory]
+        [InlineData(12, true, "Open today until 1 PM")]
+        [InlineData(15, false, "Opens at 7 PM")]
+        [InlineData(20, true, "Pickup: 11 AM - 10 PM ")]
+        public void AHolidayInTheAfternoonClosesTheStoreOnlyWhileItLasts(double localHour, bool isOpen, string status)
+        {
+            var store = Store(localHour, Period(11, 22));
+            var today = DateTime.UtcNow.AddHours(store.GmtOffset);
+            store.HolidaySchedulesData.Add(new StoreHolidayScheduleData { Day = today.Day, Month = today.Month, StartTime = TimeSpan.FromHours(13), EndTime = TimeSpan.FromHours(19) });
+
+            store.UpdateStoreSchedule(OrderType.Pickup);
+
+            Assert.Equal(isOpen, store.IsOpen);
+            Assert.Equal(status, store.StoreStatus);
+        }
+
+        [Fact]
+        public void AStoreWithNoHoursAllWeekIsClosed()
+        {
+            var store = Store(12);
+
+            Assert.True(Task.Run(() => store.UpdateStoreSchedule(OrderType.Pickup)).Wait(5000));
+            Assert.False(store.IsOpen);
+            Assert.Equal("Closed", store.StoreStatus);
         }
 
         [Fact]
