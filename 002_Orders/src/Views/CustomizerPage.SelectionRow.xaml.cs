@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml.Internals;
 namespace Orders.Views {
 	public partial class CustomizerPage : ContentPageBase
 	{
-		private sealed partial class em
+		private sealed partial class SelectionRow
 		{
 			/// <summary>
 			/// Builds one customizer row and is called once per row. Every resource lookup and

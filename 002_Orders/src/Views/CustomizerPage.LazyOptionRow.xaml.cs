@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace Orders.Views {
 	public partial class CustomizerPage : ContentPageBase {
-		private sealed partial class ek {
+		private sealed partial class LazyOptionRow {
 			/// <summary>
 			/// Builds one option row. Outer shell is a LazyContentView that hides itself when the
 			/// option is disabled; its detail content comes from a nested template that is only
@@ -43,7 +43,7 @@ namespace Orders.Views {
 					namespaces.Add ("grial", "clr-namespace:UXDivers.Grial;assembly=UXDivers.Grial");
 					namespaces.Add ("views", "clr-namespace:Orders.Views");
 					namespaces.Add ("ff", "clr-namespace:FFImageLoading.Forms;assembly=FFImageLoading.Forms");
-					serviceProvider.Add (typeof (global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver (namespaces, typeof (ek).Assembly));
+					serviceProvider.Add (typeof (global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver (namespaces, typeof (LazyOptionRow).Assembly));
 					return serviceProvider;
 				}
 

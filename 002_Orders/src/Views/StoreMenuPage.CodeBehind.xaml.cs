@@ -7,7 +7,7 @@ namespace Orders.Views
     /// <summary>
     /// What the page's C# InitializeComponent (StoreMenuPage.xaml.cs) expects from the XAML
     /// build: the constructor, the named elements, the search handler and the template loaders,
-    /// which build their views from the Create*Template methods of StoreMenuPage.2.
+    /// which build their views from the Create*Template methods of StoreMenuPage.Templates.
     /// </summary>
     public partial class StoreMenuPage : ContentPageBase
     {
