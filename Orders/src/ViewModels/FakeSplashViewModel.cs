@@ -149,8 +149,7 @@ namespace Orders.ViewModels
             {
                 var a = i < currentParts.Length ? currentParts[i] : "0";
                 var b = i < latestParts.Length ? latestParts[i] : "0";
-                int na = 0, nb = 0;
-                var result = int.TryParse(a, out na) && int.TryParse(b, out nb) ? na.CompareTo(nb) : string.Compare(a, b);
+                var result = int.TryParse(a, out var na) && int.TryParse(b, out var nb) ? na.CompareTo(nb) : string.Compare(a, b);
                 if (result != 0)
                 {
                     return result;
