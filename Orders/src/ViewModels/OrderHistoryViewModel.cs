@@ -210,11 +210,10 @@ namespace Orders.ViewModels
             {
                 // The first space-separated token is taken as the street number and the rest as
                 // the street name: "120 Main St" gives "120" and "Main St".
-                var arr2 = orderAddress.StreetAddress.Split(' ');
-                var street2 = arr2[0];
-                var streetName2 = orderAddress.StreetAddress.Substring(street2.Length > 0 ? Math.Min(street2.Length + 1, orderAddress.StreetAddress.Length) : 0);
+                var streetNumber = orderAddress.StreetAddress.Split(' ')[0];
+                var streetName = orderAddress.StreetAddress.Substring(streetNumber.Length > 0 ? Math.Min(streetNumber.Length + 1, orderAddress.StreetAddress.Length) : 0);
 
-                var addressSearch = await LookupServices.Address(street2, streetName2);
+                var addressSearch = await LookupServices.Address(streetNumber, streetName);
                 
                 if (addressSearch.Streets.Count() == 0)
                 {

@@ -913,8 +913,7 @@ namespace Orders.ViewModels
 
                 // The first space-separated token is taken as the street number: "12 Main St"
                 // gives "12" and "Main St".
-                var split = address.PrimaryAddress.Split(' ');
-                var streetNumber = split[0];
+                var streetNumber = address.PrimaryAddress.Split(' ')[0];
                 var streetName = address.PrimaryAddress.Substring(streetNumber.Length > 0 ? Math.Min(streetNumber.Length + 1, address.PrimaryAddress.Length) : 0);
 
                 var searchResult = await ExecuteBackground<string, string, AddressData>(LookupServices.Address, streetNumber, streetName);
