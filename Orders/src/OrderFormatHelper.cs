@@ -190,8 +190,7 @@ namespace Orders
             foreach (var shortcutItem in options.Where(x => x.IsShortcut))
             {
                 var list = options.Where(x => x.ParentShortcutItemId == shortcutItem.ItemId);
-                var item2 = CreateShortcutItem(shortcutItem, list);
-                cart.ShortcutItems.Add(item2);
+                cart.ShortcutItems.Add(CreateShortcutItem(shortcutItem, list));
             }
 
             return cart;
