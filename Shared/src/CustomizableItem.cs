@@ -549,10 +549,10 @@ namespace Shared
                     quantity < group.Minimum && (!group.ShowNone || !group.IsNoneSelected);
                 // A group offering "None" must have either something picked or None chosen.
                 var quantityExpected = quantity == 0 && group.ShowNone;
-                var groupInvalid2 = groupInvalidQuantity ||
+                var groupRulesInvalid = groupInvalidQuantity ||
                     maximumPerSelection || quantityExpected;
 
-                group.SetGroupValidation(groupInvalid2);
+                group.SetGroupValidation(groupRulesInvalid);
             }
 
             ValidateConfigurator();
@@ -763,9 +763,9 @@ namespace Shared
                 var defaultBalance = group.Options.Where(x => x.DefaultQuantity > x.GetWholeQuantity()).Sum(x => (decimal)(x.DefaultQuantity - x.GetWholeQuantity()) *
                     x.Sizes.First(y => y.UnitOfMeasureId == sizeId).RemovePrice);
                 // Counts defaults removed completely (now zero), not ones only reduced.
-                var defaultBalance2 = group.Options.Where(x => x.DefaultQuantity > x.GetWholeQuantity() && x.GetWholeQuantity() == 0).Sum(x => (x.DefaultQuantity - x.GetWholeQuantity()));
+                var defaultOptionsQuantity = group.Options.Where(x => x.DefaultQuantity > x.GetWholeQuantity() && x.GetWholeQuantity() == 0).Sum(x => (x.DefaultQuantity - x.GetWholeQuantity()));
                 var freeOptions = new Dictionary<int, double>() { { group.ChildId, group.FreeOptions } };
-                price += GetGroupPrice(orderedOptions, defaultBalance, freeOptions, group.PriceDeductions, defaultBalance2, sizeId);
+                price += GetGroupPrice(orderedOptions, defaultBalance, freeOptions, group.PriceDeductions, defaultOptionsQuantity, sizeId);
             }
 
             foreach (var subgroup in Groups.Where(x => x.Parent != null).GroupBy(x => x.Parent))
@@ -776,7 +776,7 @@ namespace Shared
                     .ThenByDescending(x => x.GetAddonPriceValue(sizeId));
 
                 decimal defaultBalance = default;
-                var defaultBalance2 = 0d;
+                var defaultOptionsQuantity = 0d;
                 // Key -1 holds the parent's shared free allowance. Each subgroup adds its own
                 // ChildId balance so options can draw on both.
                 var freeOptions = new Dictionary<int, double>() { { _parentKey, subgroup.Key.FreeOptions } };
@@ -785,12 +785,12 @@ namespace Shared
                     freeOptions.Add(option.ChildId, option.FreeOptions);
                     defaultBalance += option.AllOptions.Where(x => x.DefaultQuantity > x.GetWholeQuantity()).Sum(x => (decimal)(x.DefaultQuantity - x.GetWholeQuantity()) *
                         x.Sizes.First(y => y.UnitOfMeasureId == sizeId).RemovePrice);
-                    defaultBalance2 += option.AllOptions.Where(
+                    defaultOptionsQuantity += option.AllOptions.Where(
                         x => x.DefaultQuantity > x.GetWholeQuantity() && x.GetWholeQuantity() == 0)
                         .Sum(x => x.DefaultQuantity - x.GetWholeQuantity());
                 }
 
-                price += GetGroupPrice(orderedOptions, defaultBalance, freeOptions, subgroup.Key.PriceDeductions, defaultBalance2, sizeId);
+                price += GetGroupPrice(orderedOptions, defaultBalance, freeOptions, subgroup.Key.PriceDeductions, defaultOptionsQuantity, sizeId);
             }
 
             // Unless the item allows child deductions, a negative add-on total from removed
