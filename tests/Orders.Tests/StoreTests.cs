@@ -1,10 +1,13 @@
 extern alias srv;
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Orders.Host;
 using Orders.Services;
 using Prism;
 using Prism.Ioc;
+using Shared;
 using Xamarin.Forms;
 using Xunit;
 using Server = srv::Orders.Server;
@@ -351,6 +354,21 @@ namespace Orders.Tests
             app.Tap("Add to cart");
             app.Tap("Tap CardView: 1");
             Assert.Contains("7:00 AM - 7:15 AM", app.Render());
+        }
+
+        [Fact]
+        public void WithoutTimedOrdersAStoreClosedTomorrowOffersTheHoursPastMidnight()
+        {
+            var hours = new List<PeriodData> { new PeriodData { OpensAt = TimeSpan.FromHours(18), ClosesAt = TimeSpan.FromHours(2), CloseNextDay = true } };
+            var week = new WeekHoursData { Sunday = hours, Monday = hours, Tuesday = hours, Wednesday = hours, Thursday = hours, Friday = hours, Saturday = hours };
+            var store = new StoreItemData { Pickup = true, AllowPredatePickup = true, AllowedDaysForPredates = 3, TimedOrderInterval = 15, HolidaySchedulesData = new(), PickupSchedule = new StoreScheduleData { Hours = week } };
+            typeof(WeekHoursData).GetProperty(store.StoreTime.AddDays(1).DayOfWeek.ToString()).SetValue(week, null);
+            store.UpdateStoreSchedule(OrderType.Pickup);
+
+            var dialog = new ViewModels.TimedOrderViewModel(new TaskCompletionSource<ViewModels.TimedOrder>(), store, OrderType.Pickup);
+
+            Assert.Equal(store.StoreTime.Date.AddDays(1), dialog.Date);
+            Assert.Equal("12:00 AM - 12:15 AM", dialog.Times[0]);
         }
 
         static void Choose(AppSession app, string orderType, string locationAnswer)
