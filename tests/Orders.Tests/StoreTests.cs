@@ -359,16 +359,37 @@ namespace Orders.Tests
         [Fact]
         public void WithoutTimedOrdersAStoreClosedTomorrowOffersTheHoursPastMidnight()
         {
-            var hours = new List<PeriodData> { new PeriodData { OpensAt = TimeSpan.FromHours(18), ClosesAt = TimeSpan.FromHours(2), CloseNextDay = true } };
-            var week = new WeekHoursData { Sunday = hours, Monday = hours, Tuesday = hours, Wednesday = hours, Thursday = hours, Friday = hours, Saturday = hours };
-            var store = new StoreItemData { Pickup = true, AllowPredatePickup = true, AllowedDaysForPredates = 3, TimedOrderInterval = 15, HolidaySchedulesData = new(), PickupSchedule = new StoreScheduleData { Hours = week } };
-            typeof(WeekHoursData).GetProperty(store.StoreTime.AddDays(1).DayOfWeek.ToString()).SetValue(week, null);
-            store.UpdateStoreSchedule(OrderType.Pickup);
+            var store = PickupStore(0, new PeriodData { OpensAt = TimeSpan.FromHours(18), ClosesAt = TimeSpan.FromHours(2), CloseNextDay = true });
+            typeof(WeekHoursData).GetProperty(store.StoreTime.AddDays(1).DayOfWeek.ToString()).SetValue(store.PickupSchedule.Hours, null);
+            store.AllowTimedPickup = false;
 
-            var dialog = new ViewModels.TimedOrderViewModel(new TaskCompletionSource<ViewModels.TimedOrder>(), store, OrderType.Pickup);
-
+            var dialog = TimedOrder(store);
             Assert.Equal(store.StoreTime.Date.AddDays(1), dialog.Date);
             Assert.Equal("12:00 AM - 12:15 AM", dialog.Times[0]);
+        }
+
+        [Fact]
+        public void LateInTheEveningTheQuoteTimeLeavesNoSlotToday()
+        {
+            // 11:50 PM at the store, with a 30 minute quote.
+            var store = PickupStore(23 + 50 / 60.0 - DateTime.UtcNow.TimeOfDay.TotalHours, new PeriodData { OpensAt = TimeSpan.FromHours(11), ClosesAt = new TimeSpan(23, 59, 0) });
+            store.PickupQuoteTime = 30;
+
+            Assert.Equal(store.StoreTime.Date.AddDays(1), TimedOrder(store).Date);
+        }
+
+        static StoreItemData PickupStore(double gmtOffset, PeriodData period)
+        {
+            var hours = new List<PeriodData> { period };
+            var week = new WeekHoursData { Sunday = hours, Monday = hours, Tuesday = hours, Wednesday = hours, Thursday = hours, Friday = hours, Saturday = hours };
+            return new StoreItemData { Pickup = true, AllowTimedPickup = true, AllowPredatePickup = true, AllowedDaysForPredates = 3, TimedOrderInterval = 15, GmtOffset = gmtOffset, HolidaySchedulesData = new(), PickupSchedule = new StoreScheduleData { Hours = week } };
+        }
+
+        /// <summary>The timed order dialog's view model, for the store's hours as the app works them out.</summary>
+        static ViewModels.TimedOrderViewModel TimedOrder(StoreItemData store)
+        {
+            store.UpdateStoreSchedule(OrderType.Pickup);
+            return new ViewModels.TimedOrderViewModel(new TaskCompletionSource<ViewModels.TimedOrder>(), store, OrderType.Pickup);
         }
 
         static void Choose(AppSession app, string orderType, string locationAnswer)
