@@ -20,7 +20,19 @@ namespace Orders.ViewModels
         private OrderType _orderType;
         private string _location;
 
-        public OrderType OrderType { get => _orderType; set { if (SetProperty(ref _orderType, value)) { RaisePropertyChanged(nameof(OrderTypeString)); RaisePropertyChanged(nameof(Icon)); } } }
+        public OrderType OrderType
+        {
+            get => _orderType;
+            set
+            {
+                if (SetProperty(ref _orderType, value))
+                {
+                    RaisePropertyChanged(nameof(OrderTypeString));
+                    RaisePropertyChanged(nameof(Icon));
+                }
+            }
+        }
+
         public string Location { get => _location; set => SetProperty(ref _location, value); }
         
         public string OrderTypeString
