@@ -39,6 +39,9 @@ namespace Orders.Tests
 
         public string Render() => Screen.Render();
 
+        /// <summary>The server stand-in stops: the app's calls from here on find nothing listening.</summary>
+        public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
+
         public void Tap(string text) => Screen.Tap(text);
 
         /// <summary>From the guest welcome page: signed in as the demo user, on the logged-in home.</summary>

@@ -119,6 +119,7 @@ namespace Orders.Tests
         public void TheDealsPageListsDealsAndRewardsAppliesASimpleDealAndShowsWhyADealIsRefused()
         {
             using var app = new AppSession();
+            app.ServerState.Seed.Discounts.Add(new Shared.DiscountData { Id = 5, Name = "$6 off each item", DisplayOrder = 9, Type = "Amount", Method = "Simple", Amount = 6, Rank = 1, CollisionLevel = 50, ApplyContinuously = true, Schedules = new(), Sections = new() });
             app.SignIn();
             PickupMenu(app);
             AddItem(app, "Pizza", "Cheese Pizza");
@@ -140,6 +141,17 @@ namespace Orders.Tests
             Assert.Contains("Please make sure you have added the required items to your cart", app.Render());
             app.Tap("Button: Ok");
             Assert.Equal("DealsPage", app.Page);
+
+            // A deal applied again and again stops at the item it would take more than the price
+            // of, and the pass before it stands as applied.
+            app.Screen.Back();
+            app.Tap("Tap UpSellItemTemplate: Garlic Knots");
+            app.Tap("Add to cart");
+            app.Tap("Toolbar: Deals");
+            app.Screen.Tap(app.Screen.Find("$6 off each item") + 2);
+            Assert.Equal("OrderDetailPage", app.Page);
+            Assert.Contains("Tap Grid: $6.00", app.Render());
+            Assert.Contains("$7.30", app.Render());
         }
 
         [Fact]

@@ -86,6 +86,22 @@ namespace Orders.Tests
             Assert.Contains("Medium - $12.99 (selected)", favorite);
             Assert.Contains("Tap Grid: Mushrooms | 1", favorite);
             Assert.Contains("Add to cart $14.49", favorite);
+
+            // Every size of Cheese Pizza runs out: its favourite is shown unavailable as well.
+            app.Screen.Back();
+            app.ServerState.OutOfStock(Downtown).AddRange(new[] { 11, 12, 13 }.Select(size => new OutOfStockItemData { Id = 1001, UnitId = size }));
+            app.Tap("Tap StackLayout: Downtown Burbank");
+            PickDowntown(app);
+            app.Tap("Tap CategoryTemplate: Favorite Items");
+            Assert.True(app.Screen.Find("Unavailable | Cheese Pizza") > 0, app.Render());
+
+            // With the server out of reach, the menu loaded again keeps the cart's line.
+            app.Tap("Tap StackLayout: Downtown Burbank");
+            app.Tap("Pin: Downtown Burbank");
+            app.StopServer();
+            app.Tap("Tap Grid: 15-20 | min | Downtown Burbank");
+            Assert.Equal("There was an error getting your data, please try again.", Alert(app));
+            Assert.Contains("Tap CardView: 1", app.Render());
         }
 
         [Fact]

@@ -206,8 +206,14 @@ namespace Orders.ViewModels
                     // verify amount discounted
                     if (!cart.AddActiveDiscount(result.ActiveDiscount))
                     {
-                        // Passes added before the one over the limit remain in the cart.
-                        return new DiscountResult(DiscountResultType.Inapplicable, "Attempt to add an item greater than discount price");
+                        if (firstTime)
+                        {
+                            return new DiscountResult(DiscountResultType.Inapplicable, "Attempt to add an item greater than discount price");
+                        }
+
+                        // A later pass over the limit ends the loop; the passes before it remain
+                        // in the cart and the first Ok stands.
+                        break;
                     }
 
                     if (firstTime)

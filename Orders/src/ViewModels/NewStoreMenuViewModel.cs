@@ -260,11 +260,11 @@ namespace Orders.ViewModels
                     // as out of stock.
                     if (outOfStockItem.Count() == 0 || item.Sizes.Any(x => !outOfStockItem.Any(y => y.UnitId == x.SizeId)))
                     {
-                        item.EnableItem();
+                        EnableItem(item);
                     }
                     else
                     {
-                        item.DisableItem();
+                        DisableItem(item);
                     }
                 }
             }
@@ -464,13 +464,16 @@ namespace Orders.ViewModels
                 if (_needToRefreshMenu || SessionServices.CachedMenu.FavoriteItems == null)
                 {
                     _userFavorites = await AccountServices.GetFavoriteItems(StorageServices.UserGuid);
-                    SessionServices.RefreshFavoriteItems = false;
                     SessionServices.CachedMenu.FavoriteItems = _userFavorites;
                 }
                 else
                 {
                     _userFavorites = SessionServices.CachedMenu.FavoriteItems;
                 }
+
+                // Cleared whichever list is used, so a later return to the menu does not add the
+                // favourites category a second time.
+                SessionServices.RefreshFavoriteItems = false;
 
                 if (_userFavorites != null && _userFavorites.Count > 0)
                 {

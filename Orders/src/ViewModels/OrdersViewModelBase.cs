@@ -277,8 +277,10 @@ namespace Orders.ViewModels
                         continue;
                     }
                 }
-                catch
+                catch (Exception ex) when (!(ex is Refit.ApiRequestException))
                 {
+                    // A request that never got an answer says nothing of the item: it goes up to
+                    // the page's load, and the cart stays as it is.
                     itemsToRemove.Add(item);
                 }
             }
@@ -340,7 +342,7 @@ namespace Orders.ViewModels
                 var result = await DiscountServices.GetDeal(locationGuid, orderType, promoCode);
                 return string.IsNullOrEmpty(result.Message) && result.Data != null && result.Data.Id != 0;
             }
-            catch
+            catch (Exception ex) when (!(ex is Refit.ApiRequestException))
             {
                 return false;
             }
