@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
 
 namespace Orders
 {
@@ -26,20 +28,27 @@ namespace Orders
             if (!now)
                 await Task.Delay(ShowDelay);
 
-            if (!_requested || _popup != null)
-                return;
+            // Checked and pushed on the UI thread, where Hide runs too: a caller off the UI thread
+            // (the store map's status call) cannot hide the loader between the two and leave it up.
+            await OnMainThread(async () =>
+            {
+                if (!_requested || _popup != null)
+                    return;
 
-            _popup = new PopupPage { Content = new ActivityIndicator(), CloseWhenBackgroundIsClicked = false };
-            await PopupNavigation.Instance.PushAsync(_popup, false);
+                _popup = new PopupPage { Content = new ActivityIndicator(), CloseWhenBackgroundIsClicked = false };
+                await PopupNavigation.Instance.PushAsync(_popup, false);
+            });
         }
 
-        public static async Task Hide()
+        public static Task Hide() => OnMainThread(async () =>
         {
             _requested = false;
             var popup = _popup;
             _popup = null;
             if (popup != null && PopupNavigation.Instance.PopupStack.Contains(popup))
                 await PopupNavigation.Instance.RemovePageAsync(popup, false);
-        }
+        });
+
+        static Task OnMainThread(Func<Task> work) => Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(work) : work();
     }
 }
