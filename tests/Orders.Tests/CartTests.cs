@@ -142,8 +142,8 @@ namespace Orders.Tests
             app.Tap("Button: Ok");
             Assert.Equal("DealsPage", app.Page);
 
-            // A deal applied again and again stops at the item it would take more than the price
-            // of, and the pass before it stands as applied.
+            // A deal applied again and again stops at an item that costs less than its discount;
+            // the pass before it stays applied.
             app.Screen.Back();
             app.Tap("Tap UpSellItemTemplate: Garlic Knots");
             app.Tap("Add to cart");
